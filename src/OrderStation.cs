@@ -1,0 +1,43 @@
+using UnityEngine;
+using Mirror;
+
+public class OrderStation : NetworkBehaviour
+{
+    public float currentTimer = 0.0f;
+    public OrderManager manager;
+
+    public GameObject customerPrefab;
+
+    public Transform enterPoint;
+    public Transform waitPoint;
+    public Transform pickupPoint;
+    public Transform exitPoint;
+
+
+
+    void Start()
+    {
+        if (!isServer) return;
+
+        OrderManager[] orders = FindObjectsOfType<OrderManager>();
+        foreach(var order in orders)
+        {
+            if (order.isServer)
+            {
+                manager = order;
+                return;
+            }
+        }
+    }
+
+    void Update()
+    {
+        if (!isServer) return;
+
+        currentTimer += Time.deltaTime;
+        if (currentTimer >= GameManager.instance.levelData.interval)
+        {
+            currentTimer = 0.0f;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using AK.Wwise;
+using UnityEngine;
+using Event = AK.Wwise.Event;
+
+[CreateAssetMenuAttribute(menuName = "Audio/PlayerSoundProfile")]
+public class PlayerSoundProfile : SoundProfile
+{
+    public PlayerType PlayerType;
+
+    public Event WalkFootstepEvent;
+    public Event RunFootstepEvent;
+
+    /// <summary>
+    /// "walk" and "run" are the keys CharacterAnimMovementSounds requests.
+    /// </summary>
+    public override void ConstructDictionary()
+    {
+        EventDict.Add("walk", WalkFootstepEvent);
+        EventDict.Add("run", RunFootstepEvent);
+    }
+}
