@@ -39,9 +39,10 @@ public class OpenSign : NetworkBehaviour, IInteractable
     public void SpawnIndicator()
     {
         indicator = GameObject.FindObjectOfType<UISpawner>().AddTargetIndicator(gameObject, new Vector3(0, .5f, 0), new Color(1, 1, 1, 1), "Open the shop when you're ready!");
-        Invoke("DestroyIndicator", 15);
+        Invoke("HideIndicator", 15);
     }
 
+    void HideIndicator() => DestroyIndicator(false);
     /// <summary>
     /// Does nothing without an indicator. With permanent false, the hint comes back after 20
     /// seconds.

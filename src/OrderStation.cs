@@ -38,6 +38,7 @@ public class OrderStation : NetworkBehaviour
         if (currentTimer >= GameManager.instance.levelData.interval)
         {
             currentTimer = 0.0f;
+            if (GameManager.instance.GameStarted) manager.SpawnOrder(GameManager.instance.levelData.GetNormalOrders()[Random.Range(0, GameManager.instance.levelData.GetNormalOrders().Count)].order);
         }
     }
 }

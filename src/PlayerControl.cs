@@ -118,6 +118,7 @@ public class PlayerControl : NetworkBehaviour
 
     private void Update()
     {
+        UpdateHoldObject();
         //Dont update if not local player or not in game while local player
         if (!isLocalPlayer || (GameManager.instance != null && !GameManager.instance.CanStartGame))
         {

@@ -11,8 +11,8 @@ public class TanningRack : RefiningStation
 
     public GameObject VFX;
 
-    public Material rawDeerSkin;
-    public Material deerSkin;
+    public UnityEngine.Material rawDeerSkin;
+    public UnityEngine.Material deerSkin;
 
     public CraftingState craftingState;
 

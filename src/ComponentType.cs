@@ -1,0 +1,1 @@
+public enum ComponentType { Sword, Handle, Extension }

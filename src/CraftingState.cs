@@ -1,0 +1,1 @@
+public enum CraftingState { Ready, Crafting, Finished }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Orders/CustomOrder")]
+public class CustomOrder : Order
+{
+    public GameObject itemPrefab;
+}

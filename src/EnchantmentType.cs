@@ -1,0 +1,1 @@
+public enum EnchantmentType { None = 0, Fire, Ice }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IHoldable
+{
+    void Hold(GameObject holder);
+    void Drop(GameObject holder);
+}

@@ -1,0 +1,1 @@
+public enum OrderType { Generic, Custom }

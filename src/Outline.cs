@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace InteractableOutline
+{
+    public class Outline : MonoBehaviour
+    {
+        public Color color = Color.white;
+    }
+}

@@ -1,0 +1,1 @@
+public enum RawMaterialType { IronOre, CopperOre, RawDeerLeather }

@@ -1,0 +1,1 @@
+public enum RefinedMaterialType { Iron, Copper, DeerLeather }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SubInteractable : MonoBehaviour
+{
+    public int interactId;
+}
