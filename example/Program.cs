@@ -48,7 +48,7 @@ public partial class Workshop
                 string action = ActionName(a[1]);
                 if (action == "Zoom") Input.Send(action, a[0] == "press" ? 1f : -1f);
                 else if (a[0] == "press") Input.Press(action);
-                else Input.Release(action);
+                else if (action != "Options" && !action.StartsWith("Cycle")) Input.Release(action); // press-only buttons: nothing on release
                 break;
             case "key":
                 KeyCode[] keys = a.Skip(1).Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
@@ -84,14 +84,14 @@ public partial class Workshop
     {
         if (Named.TryGetValue(name, out GameObject g) && g.activeInHierarchy) return g;
         return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-            .Where(o => o.name.StartsWith(name, StringComparison.OrdinalIgnoreCase) && o.GetComponent<Collider>())
+            .Where(o => o.name.StartsWith(name, StringComparison.OrdinalIgnoreCase) && o.GetComponentInChildren<Collider>())
             .OrderBy(o => Vector3.Distance(o.transform.position, Player.transform.position)).FirstOrDefault();
     }
 
     /// <summary>Turns the player and its camera to the middle of the object, then sends the look input.</summary>
     public void Look(GameObject target)
     {
-        Collider c = target.GetComponent<Collider>();
+        Collider c = target.GetComponentInChildren<Collider>();
         Vector3 point = c ? c.bounds.center : target.transform.position;
         Transform cam = Player.GetComponent<PlayerMovement>()._Camera.transform;
         Vector3 d = point - cam.position;

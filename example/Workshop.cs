@@ -173,7 +173,7 @@ public partial class Workshop
         ragdoll.AddComponent<Animator>();
         GameObject hips = Child(Child(ragdoll, "Skeleton"), "Hips", new Vector3(0, 0.5f, 0));
         hips.AddComponent<Rigidbody>();
-        Box(hips, new Vector3(0.4f, 0.3f, 0.3f));
+        Box(hips, new Vector3(0.4f, 0.3f, 0.3f)).center = Vector3.zero;
         hips.AddComponent<CharacterJoint>();
         GameNetworkManager.instance.spawnablePrefabs["Ragdoll"] = ragdoll;
 

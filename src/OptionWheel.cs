@@ -53,6 +53,7 @@ public class OptionWheel : MonoBehaviour
         float rad = 2 * Mathf.PI - (Mathf.Atan2(cpos.y - point.y, cpos.x - point.x) + Mathf.PI);
         rad += -(Mathf.PI/ 2) + pad;
         if (rad < 0) rad += 2 * Mathf.PI;
+        if (rad >= 2 * Mathf.PI) rad -= 2 * Mathf.PI;
 
         int selectedIndex = (int)(rad / t2);
 
@@ -96,7 +97,7 @@ public class OptionWheel : MonoBehaviour
     {
         if(!focus)
         {
-            ClickEnd();
+            ClickEnd(true);
         }
     }
 

@@ -13,6 +13,12 @@ public class OrderPin : MonoBehaviour
     public bool Subsribed;
 
     private Customer customerRef;
+    private Color timeColor;
+
+    private void Awake()
+    {
+        timeColor = Time.color;
+    }
 
     public void SubsribeToOrder(Customer customer, OrderData orderData)
     {
@@ -21,6 +27,7 @@ public class OrderPin : MonoBehaviour
         OrderNumber.text = "Order #" + orderData.baseOrder.orderNumber;
         Name.text = customer.name;
         Time.text = (customer.orderTimes.y + customer.orderTimes.z) + "";
+        Time.color = timeColor;
 
         KeyIcon.SetActive(orderData.keyOrder);
 

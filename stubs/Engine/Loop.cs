@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine;
 
 /// <summary>The host's entry: frames of 0.02 s. A frame: time, Start, physics (bodies, then triggers), Update,
-/// Invokes and coroutines, LateUpdate, ParentConstraints, end-of-frame destroys, input "down/up" reset.</summary>
+/// Invokes and coroutines, LateUpdate, end-of-frame destroys, ParentConstraints, input "down/up" reset.</summary>
 public static class Loop
 {
 	public const float Step = 0.02f;
@@ -54,10 +54,10 @@ public static class Loop
 		}
 		coroutines.RemoveAll(c => c.dead);
 		Each(true);
-		Animations.ParentConstraint.Apply();
 		var due = destroys.FindAll(d => d.t <= now + Eps);
 		destroys.RemoveAll(d => d.t <= now + Eps);
 		foreach (var d in due) Object.DestroyNow(d.o);
+		Animations.ParentConstraint.Apply(); // after the destroys, as Unity's constraints run after its delayed destroys
 		if (dirty)
 		{
 			dirty = false;

@@ -162,15 +162,23 @@ public static class Physics
 		foreach (var c in colliders)
 		{
 			if (!c.Live || (mask & 1 << c.m_go.layer) == 0 || c.isTrigger && q == Q.Ignore) continue;
-			var b = c.bounds; Vector3 mn = b.min - Vector3.one * r, mx = b.max + Vector3.one * r, n = default;
+			var b = c.bounds; Vector3 mn = b.min - Vector3.one * r, mx = b.max + Vector3.one * r, n = default, lo = o, ld = d;
+			Quaternion rot = Quaternion.identity;
+			if (c is BoxCollider box) // a box is cast against as oriented with its transform, as Unity does
+			{
+				var t = c.transform; rot = t.rotation; var s = t.lossyScale; s = new(MathF.Abs(s.x), MathF.Abs(s.y), MathF.Abs(s.z));
+				Vector3 ct = Vector3.Scale(box.center, t.lossyScale), e = Vector3.Scale(box.size / 2, s) + Vector3.one * r;
+				mn = ct - e; mx = ct + e; lo = Quaternion.Inverse(rot) * (o - t.position); ld = Quaternion.Inverse(rot) * d;
+			}
 			float tn = float.NegativeInfinity, tf = float.PositiveInfinity;
 			for (int i = 0; i < 3 && tn <= tf; i++)
 			{
-				if (MathF.Abs(d[i]) < 1e-9f) { if (o[i] < mn[i] || o[i] > mx[i]) tn = float.PositiveInfinity; continue; }
-				float t1 = (mn[i] - o[i]) / d[i], t2 = (mx[i] - o[i]) / d[i];
-				if (Math.Min(t1, t2) > tn) { tn = Math.Min(t1, t2); n = default; n[i] = -Math.Sign(d[i]); }
+				if (MathF.Abs(ld[i]) < 1e-9f) { if (lo[i] < mn[i] || lo[i] > mx[i]) tn = float.PositiveInfinity; continue; }
+				float t1 = (mn[i] - lo[i]) / ld[i], t2 = (mx[i] - lo[i]) / ld[i];
+				if (Math.Min(t1, t2) > tn) { tn = Math.Min(t1, t2); n = default; n[i] = -Math.Sign(ld[i]); }
 				tf = Math.Min(tf, Math.Max(t1, t2));
 			}
+			n = rot * n;
 			if (tn <= tf && tn >= 0 && tn <= max && (hit.collider == null || tn < hit.distance))
 				hit = new RaycastHit { point = o + d * tn - n * r, normal = n, distance = tn, collider = c };
 		}
