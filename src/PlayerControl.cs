@@ -752,7 +752,7 @@ public class PlayerControl : NetworkBehaviour
 
     public void Revive()
     {
-        transform.position = knockedout ? ragDoll.transform.position : GameManager.instance.SpawnLocations[GetComponent<RoomPlayer>().playerIndex].position;
+        transform.position = knockedout ? ragDoll.transform.position +  new Vector3(0,-1,0) : GameManager.instance.SpawnLocations[GetComponent<RoomPlayer>().playerIndex].position;
 
         CmdRevive();
     }

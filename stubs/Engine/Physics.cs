@@ -99,10 +99,10 @@ public static class Physics
 	static readonly List<(Collider c, Bounds b)> live = new();
 
 	// The highest top of an enabled, non-trigger box (not of `self`) under p that is at most `tol` above
-	// `bottom`, or the ground y = 0.
+	// `bottom`, or the ground y = 0 (which also pushes up what is below it).
 	internal static float Support(Vector3 p, float bottom, float tol, Transform self, List<(Collider c, Bounds b)> solids = null)
 	{
-		float best = bottom >= -tol ? 0 : float.NegativeInfinity;
+		float best = 0;
 		foreach (var (c, b) in solids ?? Solids())
 			if (p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && b.max.y <= bottom + tol && b.max.y > best && !c.transform.IsChildOf(self)) best = b.max.y;
 		return best;
