@@ -17,7 +17,6 @@ public class Item : CraftingItem
     public override void Start()
     {
         base.Start();
-        RefreshComponents();
         InteractableOutline.Interactable.InitializeHighlight(gameObject);
     }
 
