@@ -29,7 +29,7 @@ public class CraftingItem : NetworkBehaviour, IInteractable, IHoldable
 
         if (held && target && held != target)
         {
-            return caller.GetComponent<ItemCrafting>().ConnectItems(caller.GetComponent<PlayerControl>(), held, target);
+            return caller.GetComponent<ItemCrafting>().ConnectItems(caller.GetComponent<PlayerControl>(), held, target, clickPoint);
         }
 
         return null;

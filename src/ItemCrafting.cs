@@ -10,27 +10,29 @@ public class ItemCrafting : NetworkBehaviour
         Debug.Log(a.ItemCode == b.ItemCode ? $"Same components: {a.ItemCode}" : $"Different components: {a.ItemCode} / {b.ItemCode}");
     }
 
-    public GameObject ConnectItems(PlayerControl holder, Item held, Item target)
+    public GameObject ConnectItems(PlayerControl holder, Item held, Item target, Vector3 clickPoint)
     {
         holder.SetHoldObject(null);
-        CmdConnect(held.netIdentity, target.netIdentity);
+        CmdConnect(held.netIdentity, target.netIdentity, clickPoint);
         NetworkCommands.instance.NetworkDestroy(held.gameObject);
         SaveData.instance.playerStats.UpdateStatistic(SaveData.instance.playerStats.ComponentsConnected, 1);
         return target.gameObject;
     }
 
     [Command]
-    void CmdConnect(NetworkIdentity held, NetworkIdentity target)
+    void CmdConnect(NetworkIdentity held, NetworkIdentity target, Vector3 clickPoint)
     {
-        RpcConnect(held, target);
+        RpcConnect(held, target, clickPoint);
     }
 
     [ClientRpc]
-    void RpcConnect(NetworkIdentity held, NetworkIdentity target)
+    void RpcConnect(NetworkIdentity held, NetworkIdentity target, Vector3 clickPoint)
     {
         Item item = target.GetComponent<Item>();
+        Vector3 offset = clickPoint - held.transform.position;
         foreach (GameObject part in held.GetComponent<Item>().Components)
         {
+            part.transform.position += offset;
             part.transform.parent = item.transform;
         }
         item.RefreshComponents();

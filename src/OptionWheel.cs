@@ -97,7 +97,7 @@ public class OptionWheel : MonoBehaviour
     {
         if(!focus)
         {
-            ClickEnd(true);
+            ClickEnd();
         }
     }
 

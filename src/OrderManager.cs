@@ -78,7 +78,12 @@ public class OrderManager : NetworkBehaviour
 
             requirement.enchantmentType = enchantments ? order.GetRandomEnum<EnchantmentType>(order.allowedEnchantments) : EnchantmentType.None;
             requirement.EnchantmentSpecific = requirement.enchantmentType != EnchantmentType.None;
-            requirements.componentRequirements.Add(requirement);
+            if (!requirements.componentRequirements.Exists(r => Key(r).Equals(Key(requirement)))) requirements.componentRequirements.Add(requirement);
         }
+    }
+
+    static object Key(GenericRequirements.GenericRequirement r)
+    {
+        return (r.amount, r.ComponentSpecific, r.componentType, r.MaterialSpecific, r.materialtype, r.EnchantmentSpecific, r.enchantmentType);
     }
 }

@@ -12,6 +12,7 @@ public class PlayerMovement : NetworkBehaviour
     public GameObject Head;
     public GameObject _Camera;
     public CharacterController controller;
+    Animator animator;
 
     public float MoveSpeed = 4.0f;
     public float SprintSpeed = 6.0f;
@@ -29,6 +30,7 @@ public class PlayerMovement : NetworkBehaviour
     void Awake()
     {
         controller = GetComponent<CharacterController>();
+        animator = GetComponent<Animator>();
     }
 
     void Update()
@@ -47,8 +49,9 @@ public class PlayerMovement : NetworkBehaviour
         }
         _verticalVelocity += Gravity * Time.deltaTime;
 
-        Vector3 direction = transform.right * move.x + transform.forward * move.y;
-        controller.Move((direction * (sprint ? SprintSpeed : MoveSpeed) + Vector3.up * _verticalVelocity) * Time.deltaTime);
+        Vector3 velocity = (transform.right * move.x + transform.forward * move.y) * (sprint ? SprintSpeed : MoveSpeed);
+        controller.Move((velocity + Vector3.up * _verticalVelocity) * Time.deltaTime);
+        animator.SetFloat("Speed", velocity.magnitude);
 
         transform.localEulerAngles += new Vector3(0, look.x * LookSensitivity, 0);
         float pitch = _Camera.transform.localEulerAngles.x;

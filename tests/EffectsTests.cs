@@ -37,18 +37,23 @@ public class EffectsTests
         Ok();
     }
 
-    // Job 2: footsteps by speed; nothing before Start or without a manager.
+    // Job 2: footsteps by the speed the player moves at; nothing before Start or without a manager.
     [Fact]
     public void Footsteps()
     {
         var w = Workshop.Build();
         var s = w.Player.GetComponent<CharacterAnimMovementSounds>();
-        string Step(float v, string t) { Event.Posts.Clear(); w.Player.GetComponent<Animator>().SetFloat("Speed", v); s.PlayFootstepSFX(t); return Posts(); }
-        Assert.Equal("Footstep_Walk@Player,,,Footstep_Run@Player,Footstep_Run@Player", string.Join(",", Step(4, "walk"), Step(4.1f, "walk"), Step(4, "run"), Step(4.1f, "run"), Step(0, "land")));
+        string Step(string t) { Event.Posts.Clear(); s.PlayFootstepSFX(t); return Posts(); }
+        w.Run("move 0 1");
+        string walking = Step("walk") + "," + Step("run");
+        w.Run("press sprint");
+        Assert.Equal("Footstep_Walk@Player,,,Footstep_Run@Player", string.Join(",", walking, Step("walk"), Step("run")));
+        w.Run("release sprint"); w.Run("move 0 0");
+        Assert.Equal("Footstep_Run@Player", Step("land"));
         var g = new GameObject("C"); g.AddComponent<Animator>();
         g.AddComponent<CharacterAnimMovementSounds>().PlayFootstepSFX("land");
         Object.Destroy(SoundProfileManager.instance.gameObject); Loop.Frame();
-        Assert.Equal("", Step(0, "land"));
+        Assert.Equal("", Step("land"));
         Ok();
     }
 
@@ -100,7 +105,7 @@ public class EffectsTests
         Ok();
     }
 
-    // Centre release or lost focus cancels; a one-option wheel selects at any angle.
+    // Centre release cancels; lost focus runs the selected option or cancels; a one-option wheel selects at any angle.
     [Fact]
     public void WheelCancel()
     {
@@ -109,10 +114,13 @@ public class EffectsTests
         var o = Open(w, "EnchantingTable", sword, 0, 0);
         Input.SetMouseButton(0, false); Loop.Frame();
         Assert.True(!o && o.workstation.Argument == null);
-        o = Open(w, "EnchantingTable", sword, 0, 200);
+        o = Open(w, "EnchantingTable", sword, 0, 0);
         Loop.Focus(false); Loop.Frame();
         Assert.True(!o && o.workstation.Argument == null);
         Assert.Equal(EnchantmentType.None, Ench(sword));
+        o = Open(w, "EnchantingTable", sword, 0, 200);
+        Loop.Focus(false); Loop.Frame();
+        Assert.True(!o && Ench(sword) == EnchantmentType.Fire);
         o = Open(w, "Anvil", null, -150, -150);
         Assert.Same(o.Options[0], o.SelectedOption);
         Ok();

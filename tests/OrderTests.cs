@@ -80,23 +80,27 @@ public class OrderTests
         g.ProcedurallyGenerated = true;
         (g.TargetRequirements, g.targetSize, g.AutoRequirementSize, g.TargetRequirementSize) = (new(3, 3), new(5, 5), false, new(2, 2));
         (g.allowedComponents, g.allowedMaterials, g.allowedEnchantments) = (ValidComponents.Sword, VM.Copper, VE.Fire);
-        Assert.Matches(@"^- At least 5 components(\|- 2 Copper Fire Swords){3}$", Spawn(w, g));
+        Assert.Matches(@"^- At least 5 components\|- 2 Copper Fire Swords$", Spawn(w, g));
         Assert.Empty(g.requirements.componentRequirements);
         (g.AutoRequirementSize, g.targetSize, g.allowedEnchantments, g.TargetRequirements, g.TargetRequirementSize) = (true, new(6, 6), VE.None, new(2, 2), new(7, 7));
-        Assert.Matches(@"^- At least 6 components(\|- [123] Copper Swords?){2}$", Spawn(w, g));
+        Assert.Matches(@"^- At least 6 components(\|- [123] Copper Swords?){1,2}$", Spawn(w, g));
         Assert.Equal("- At least 4 components|- 2 Iron Handles", Spawn(w, Gen(4, Req(2, M.Iron, C.Handle))));
         Assert.Empty(Loop.exceptions);
     }
 
-    // Job 3: taking the paper.
+    // Job 3: taking the paper; a second paper rests on the first, both in reach.
     [Fact]
     public void Taken()
     {
         var w = Workshop.Build();
         Spawn(w, Gen(1));
+        w.Run("wait 0.1");
+        Spawn(w, Gen(1));
+        w.Run("wait 10");
+        Assert.All(FindObjectsOfType<OrderPaper>(), p => Assert.InRange(p.transform.position.y, 0.9f, 0.95f));
         int n = 0;
-        FindObjectOfType<Customer>().OnOrderTaken += (_, _) => n++;
-        var m = Pin(w, 1).transform.Find("Model").gameObject;
+        FindObjectsOfType<Customer>().Last().OnOrderTaken += (_, _) => n++;
+        var m = Pin(w, 2).transform.Find("Model").gameObject;
         Assert.Contains("holding: OrderPaper", Use(w, "OrderPaper"));
         Toss(w);
         w.Run("wait 1");

@@ -100,9 +100,11 @@ public class PlayerTests
         var p = w.Named["Preview"];
         Run(w, "look DeerLeatherHandle", "press interact", "release interact", "look IronSword");
         Assert.True(p.activeSelf && w.Control.hit.point == p.transform.position);
+        var at = p.transform.position;
         Run(w, "press interact", "release interact");
         var i = s.GetComponent<Item>();
         Assert.True(i.Components.Count == 2 && S.ComponentsConnected.value == 1 && !p.activeSelf && !Has("DeerLeatherHandle"));
+        Assert.True(Vector3.Distance(at, i.Components.Single(c => c.name == "Handle").transform.position) < 1e-3f);
         Run(w, "look Handle", "press throw", "release throw");
         Assert.Single(i.Components); Assert.True(Has("DeerLeatherHandle"));
         Ok();

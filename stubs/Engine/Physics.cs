@@ -98,13 +98,13 @@ public static class Physics
 	internal static Dictionary<long, (Collider, Collider)> pairs = new(), next = new();
 	static readonly List<(Collider c, Bounds b)> live = new();
 
-	// The highest top of an enabled, non-trigger box (not of `self`) under p that is at most `tol` above
+	// The highest top of an enabled, non-trigger box (not of `self`) under p that starts below `bottom` and is at most `tol` above
 	// `bottom`, or the ground y = 0 (which also pushes up what is below it).
 	internal static float Support(Vector3 p, float bottom, float tol, Transform self, List<(Collider c, Bounds b)> solids = null)
 	{
 		float best = 0;
 		foreach (var (c, b) in solids ?? Solids())
-			if (p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && b.max.y <= bottom + tol && b.max.y > best && !c.transform.IsChildOf(self)) best = b.max.y;
+			if (p.x >= b.min.x && p.x <= b.max.x && p.z >= b.min.z && p.z <= b.max.z && b.min.y < bottom && b.max.y <= bottom + tol && b.max.y > best && !c.transform.IsChildOf(self)) best = b.max.y;
 		return best;
 	}
 	static List<(Collider, Bounds)> Solids() => colliders.FindAll(c => c is BoxCollider && !c.isTrigger && c.Live).ConvertAll(c => (c, c.bounds));
