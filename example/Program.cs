@@ -6,6 +6,8 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 public static class Program
@@ -24,7 +26,7 @@ public static class Program
 
 public partial class Workshop
 {
-    const string Help = "look <object> | press <action> | release <action> | key <KeyCode>... | move <x> <y> | wait <seconds> | hit <speed> | help | quit\n"
+    const string Help = "look <object> | press <action> | release <action> | key <KeyCode>... | move <x> <y> | wait <seconds> | hit <speed> | click <button> | help | quit\n"
         + "actions: interact throw utility jump sprint zoom options cycleleft cycleright\n";
     List<string> shown = new List<string>();
     HashSet<GameObject> chat = new HashSet<GameObject>();
@@ -66,6 +68,11 @@ public partial class Workshop
                 Transform head = Player.GetComponent<PlayerMovement>().Head.transform;
                 Player.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = head.forward * F(1), contacts = new[] { new ContactPoint(head.position, -head.forward) } });
                 break;
+            case "click":
+                Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == a[1]);
+                if (!button) return $"no {a[1]} here\n";
+                if (button.interactable) button.onClick.Invoke();
+                break;
             default:
                 return "unknown command: " + a[0] + "\n" + Help;
         }
@@ -79,12 +86,12 @@ public partial class Workshop
         return actions.FirstOrDefault(x => x.Equals(name, StringComparison.OrdinalIgnoreCase)) ?? name;
     }
 
-    /// <summary>A scene object by name, or the nearest active object whose name starts with it (spawned items).</summary>
+    /// <summary>A scene object by name, or the nearest active object whose name starts with it (spawned items), not the held one.</summary>
     public GameObject Find(string name)
     {
         if (Named.TryGetValue(name, out GameObject g) && g.activeInHierarchy) return g;
         return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-            .Where(o => o.name.StartsWith(name, StringComparison.OrdinalIgnoreCase) && o.GetComponentInChildren<Collider>())
+            .Where(o => o.name.StartsWith(name, StringComparison.OrdinalIgnoreCase) && o.GetComponentInChildren<Collider>() && !(Control.HoldObject && o.transform.IsChildOf(Control.HoldObject.transform)))
             .OrderBy(o => Vector3.Distance(o.transform.position, Player.transform.position)).FirstOrDefault();
     }
 
@@ -116,12 +123,28 @@ public partial class Workshop
         foreach (TargetIndicator t in Object.FindObjectsOfType<TargetIndicator>()) Show("indicator", t.GetComponentInChildren<TextMeshProUGUI>().text);
         DeathHUD death = HUD.instance.deathHUD;
         if (death.Panel.activeSelf) Show("fainted", death.DeathText.text + " " + death.DeathTimer.text);
-        Show("holding", Control.HoldObject ? Control.HoldObject.name : "nothing");
+        Item held = Control.HoldObject ? Control.HoldObject.GetComponent<Item>() : null;
+        Show("holding", Control.HoldObject ? Control.HoldObject.name + (held ? $" ({held.ItemCode})" : "") : "nothing");
         Show("aiming at", Control.sensedGameObject ? Control.sensedGameObject.name : "");
+        OrderPaper paper = new[] { Control.HoldObject, Control.sensedGameObject }.Where(g => g).Select(g => g.GetComponentInParent<OrderPaper>()).FirstOrDefault(p => p);
+        if (paper)
+        {
+            foreach (TextMeshProUGUI t in paper.GetComponentsInChildren<TextMeshProUGUI>()) Show("order", t.text);
+            if (paper.customOrderImage.activeSelf) Show("order", "a picture of the item to make");
+        }
+        foreach (OrderPin pin in Object.FindObjectsOfType<OrderPin>().Where(p => p.Subsribed).OrderBy(p => p.name))
+        {
+            Show("pin", $"{pin.OrderNumber.text} {pin.Name.text} {pin.Time.text} s" + (pin.Time.color.g < 0.5f ? " (red)" : ""));
+        }
+        if (!HUD.instance.Visible) Show("hud", "hidden");
+        Show("scene", SceneManager.GetActiveScene().name);
         ResultMenu menu = GameManager.instance.resultMenu;
         if (menu.Panel.activeSelf)
         {
             foreach (TextMeshProUGUI t in menu.Panel.GetComponentsInChildren<TextMeshProUGUI>()) Show(t.name, t.text);
+            int filled = menu.StarContainer.GetComponentsInChildren<Animator>().Count(a => a.triggers.Contains("Fill"));
+            Show("stars", $"{filled} of {menu.StarContainer.childCount} filled");
+            Show("return button", menu.returnButton.interactable ? "can be pressed (click Return)" : "can't be pressed");
         }
         foreach (string l in now.Except(shown)) output.Append(l + "\n");
         shown = now;

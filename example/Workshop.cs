@@ -132,7 +132,7 @@ public partial class Workshop
         s.Tabs = new CraftingStationTab[tabs.Length];
         for (int i = 0; i < tabs.Length; i++)
         {
-            GameObject t = Child(g, tabs[i].name, new Vector3(-0.45f + 0.3f * i, 1, 0.3f));
+            GameObject t = Child(g, tabs[i].name, new Vector3(-0.45f + 0.3f * i, 1.3f, -0.4f));
             Box(t, new Vector3(0.2f, 0.1f, 0.1f));
             s.Tabs[i] = t.AddComponent<CraftingStationTab>();
             s.Tabs[i].SetAction = tabs[i].action(s);
@@ -337,13 +337,13 @@ public partial class Workshop
         CargoLift lift = liftObject.AddComponent<CargoLift>();
         lift.model = Child(liftObject, "Lift").transform;
         Box(lift.model.gameObject, new Vector3(2, 0.2f, 2)).center = new Vector3(0, -0.1f, 0);
-        GameObject rider = Child(lift.model.gameObject, "Rider");
+        GameObject rider = Child(lift.model.gameObject, "Rider", new Vector3(0, 0.05f, 0)); // clear of the ground, which it would carry
         Box(rider, new Vector3(2, 2, 2), true);
         rider.AddComponent<TransportCollider>();
         lift.targetPoints = new List<Transform> { Child(liftObject, "Bottom").transform, Child(liftObject, "Top", new Vector3(0, 3, 0)).transform };
         CargoButton LiftButton(string name, float z, UnityEngine.Events.UnityAction<BaseEventData> call)
         {
-            GameObject b = Child(liftObject, name, new Vector3(1.4f, 1.2f, z), 7);
+            GameObject b = Child(lift.model.gameObject, name, new Vector3(0.9f, 1.2f, z), 7);
             Box(b, new Vector3(0.15f, 0.15f, 0.15f));
             CargoButton button = b.AddComponent<CargoButton>();
             button.TriggeredFunctions = new TriggerEvent();
@@ -385,6 +385,7 @@ public partial class Workshop
             pin.Name = Text(pinObject, "Name");
             pin.Time = Text(pinObject, "Time");
             pin.KeyIcon = Child(pinObject, "Key Icon");
+            pin.KeyIcon.SetActive(false);
             Child(pinObject, "Model").SetActive(false);
             Named[pinObject.name] = pinObject;
         }

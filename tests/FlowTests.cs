@@ -18,11 +18,12 @@ public class FlowTests
     public void Example()
     {
         var o = System.Console.Out; var sw = new StringWriter();
-        System.Console.SetIn(new StringReader("look OpenSign\npress interact\nkey LeftShift R\nlook DeerLeather\npress interact\nrelease interact\n"));
+        System.Console.SetIn(new StringReader("look OpenSign\npress interact\nkey LeftShift R\nlook DeerLeather\npress interact\nrelease interact\nkey LeftShift O\nwait 1\nlook OrderPaper\nkey LeftShift L\nwait 3\nclick Return\n"));
         System.Console.SetOut(sw);
         try { Program.Main(); } finally { System.Console.SetOut(o); }
         string s = sw.ToString();
-        Assert.Contains("popup: Shop Opened!", s); Assert.Contains("holding: DeerLeather", s);
+        Assert.Contains("popup: Shop Opened!", s); Assert.Contains("holding: DeerLeather", s); Assert.Contains("order: ORDER #1", s);
+        Assert.Contains("return button: can be pressed (click Return)", s); Assert.Contains("scene: Lobby", s);
         Assert.Empty(Loop.exceptions);
     }
 

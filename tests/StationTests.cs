@@ -76,12 +76,13 @@ public class StationTests
         Assert.Empty(Loop.exceptions);
     }
 
-    [Fact] // job 5: a one-component item gets enchanted by the chosen tab
+    [Fact] // job 5: a one-component item gets enchanted by the chosen tab, clicked from the spawn point
     public void Enchanting()
     {
         Use("IceTab");
         var i = Give(G.SpawnItemComponent, "IronSword");
-        Craft("EnchantingTable", i);
+        Use("EnchantingTable");
+        Click(i);
         Assert.Equal(EnchantmentType.Ice, i.GetComponentInChildren<ItemComponent>().enchantmentType);
         Assert.Equal(7, i.layer);
         Assert.Null(S<CraftingStation>("EnchantingTable").Argument);
@@ -120,7 +121,7 @@ public class StationTests
         Assert.Empty(Loop.exceptions);
     }
 
-    [Fact] // job 8: the lift carries a player up and lets it off
+    [Fact] // job 8: the lift carries a player up and, by the buttons it rides with, back down, and lets it off
     public void Lift()
     {
         var m = w.Player.GetComponent<PlayerMovement>();
@@ -130,6 +131,10 @@ public class StationTests
         w.Run("wait 1");
         Assert.Equal(3, Y, 3);
         Assert.Equal(3, w.Player.transform.position.y, 1);
+        Use("LiftDown");
+        w.Run("wait 1");
+        Assert.Equal(0, Y, 3);
+        Assert.Equal(0, w.Player.transform.position.y, 3);
         R("move 0 -1", "wait 1", "move 0 0");
         Assert.Equal(-2, m.baseVerticalVelocity);
         Assert.Empty(Loop.exceptions);
@@ -192,8 +197,5 @@ public class StationTests
         Use("LiftDown");
         w.Run("wait 1");
         Assert.Equal(3, Y, 3);
-        Use("LiftDown");
-        w.Run("wait 1");
-        Assert.Equal(0, Y, 3);
     }
 }
