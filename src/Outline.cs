@@ -4,6 +4,5 @@ namespace InteractableOutline
 {
     public class Outline : MonoBehaviour
     {
-        public Color color = Color.white;
     }
 }

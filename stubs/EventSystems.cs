@@ -21,8 +21,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData { public PointerEventData(EventSystem eventSystem) : base(eventSystem) { } }
 
-    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerEnterHandler { }
+    public interface IPointerExitHandler { }
 
     public class EventTrigger : MonoBehaviour
     {

@@ -7,13 +7,9 @@ namespace Mirror
     public class CommandAttribute : Attribute { }
     public class ClientRpcAttribute : Attribute { }
     public class TargetRpcAttribute : Attribute { }
-    public class SyncVarAttribute : Attribute { }
-    public class ServerAttribute : Attribute { }
-    public class ClientAttribute : Attribute { }
 
     public class NetworkConnection
     {
-        public int connectionId;
         public NetworkIdentity identity { get; internal set; }
     }
 
@@ -80,8 +76,6 @@ namespace Mirror
     public class NetworkIdentity : MonoBehaviour
     {
         public uint netId { get; internal set; }
-        public bool isServer => NetworkServer.active;
-        public bool isClient => true;
         public bool isLocalPlayer => hasAuthority && connectionToClient.identity == this;
         public bool hasAuthority => connectionToClient != null && connectionToClient == NetworkServer.localConnection;
         public NetworkConnection connectionToClient { get; internal set; }
@@ -119,11 +113,9 @@ namespace Mirror
     {
         public NetworkIdentity netIdentity { get { var i = GetComponent<NetworkIdentity>(); return i != null ? i : GetComponentInParent<NetworkIdentity>(); } }
         public bool isServer => NetworkServer.active;
-        public bool isClient => true;
         public bool isLocalPlayer => netIdentity?.isLocalPlayer == true;
         public bool hasAuthority => netIdentity?.hasAuthority == true;
         public NetworkConnection connectionToClient => netIdentity?.connectionToClient;
-        public uint netId => netIdentity?.netId ?? 0;
 
         public virtual void OnStartServer() { }
         public virtual void OnStopServer() { }

@@ -8,7 +8,6 @@ namespace TMPro
     public class TMP_Text : Graphic
     {
         public string text { get; set; } = "";
-        public float fontSize { get; set; } = 36;
 
         public Bounds textBounds
         {
@@ -20,10 +19,7 @@ namespace TMPro
                 return new Bounds(Vector3.zero, new Vector3(longest * 0.05f, lines.Length * 0.1f, 0));
             }
         }
-
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }

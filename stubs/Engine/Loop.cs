@@ -96,7 +96,6 @@ public static class Loop
 	/// <summary>Sets Application.isFocused and sends OnApplicationFocus to the live behaviours.</summary>
 	public static void Focus(bool focus)
 	{
-		Application.isFocused = focus;
 		foreach (var mb in behaviours.ToArray()) if (mb.m_live) Msg.Find(mb.GetType(), "OnApplicationFocus")?.Call(mb, focus);
 	}
 	/// <summary>Destroys every object and clears the engine's static state, for a fresh world.</summary>
@@ -105,7 +104,7 @@ public static class Loop
 		foreach (var g in objects.ToArray()) if (g.m_tr.m_parent == null) Object.DestroyNow(g);
 		objects.Clear(); behaviours.Clear(); starts.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); exceptions.Clear();
 		Array.Clear(buf); now = frame = 0; dirty = false; Time.timeScale = 1;
-		Input.held.Clear(); Input.down.Clear(); Input.up.Clear(); Input.mouse = default; Cursor.lockState = 0; Cursor.visible = Application.isFocused = true;
+		Input.held.Clear(); Input.down.Clear(); Input.up.Clear(); Input.mouse = default; Cursor.lockState = 0;
 		Physics.colliders.Clear(); Physics.bodies.Clear(); Physics.pairs.Clear(); Physics.gravity = new(0, -9.81f, 0);
 		Camera.all.Clear(); Animations.ParentConstraint.all.Clear(); SceneManagement.SceneManager.Clear();
 		onReset?.Invoke();
@@ -117,9 +116,7 @@ public static class Time
 	public static float time => (float)Loop.now;
 	public static float deltaTime => Loop.Step * timeScale;
 	public static float fixedDeltaTime => Loop.Step;
-	public static float unscaledDeltaTime => Loop.Step;
 	public static float timeScale = 1;
-	public static int frameCount => Loop.frame;
 }
 
 // Unity's values.
@@ -143,48 +140,35 @@ public static class Input
 	public static bool GetKey(KeyCode key) => held.Contains(key);
 	public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 	public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-	public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 	public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 	public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 	public static Vector3 mousePosition => Cursor.lockState == CursorLockMode.Locked ? new(Screen.width / 2f, Screen.height / 2f) : mouse;
 }
 
-public enum CursorLockMode { None, Locked, Confined }
-public static class Cursor { public static CursorLockMode lockState; public static bool visible = true; }
-public struct Resolution { public int width, height, refreshRate; }
+public enum CursorLockMode { None, Locked }
+public static class Cursor { public static CursorLockMode lockState; }
+public struct Resolution { public int refreshRate; }
 public static class Screen
 {
 	public static int width => 1920;
 	public static int height => 1080;
-	public static Resolution currentResolution => new() { width = width, height = height, refreshRate = 60 };
+	public static Resolution currentResolution => new() { refreshRate = 60 };
 }
 public static class Application
 {
 	public static int targetFrameRate = -1;
-	public static bool isFocused { get; internal set; } = true;
-	public static bool isPlaying => true;
-	/// <summary>Raised by Quit(); the host decides what quitting means.</summary>
-	public static event Action quitting;
-	public static void Quit() => quitting?.Invoke();
 }
 
 /// <summary>Writes to the console; warnings and errors are prefixed.</summary>
 public static class Debug
 {
 	public static void Log(object message, Object context = null) => Console.WriteLine(message);
-	public static void LogWarning(object message, Object context = null) => Console.WriteLine("Warning: " + message);
 	public static void LogError(object message, Object context = null) => Console.WriteLine("Error: " + message);
 	public static void LogException(Exception exception, Object context = null) => Console.WriteLine("Exception: " + exception);
-	public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-	public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
 }
 
 /// <summary>Editor drawing: nothing.</summary>
 public static class Gizmos
 {
-	public static Color color;
 	public static void DrawWireSphere(Vector3 center, float radius) { }
-	public static void DrawSphere(Vector3 center, float radius) { }
-	public static void DrawLine(Vector3 from, Vector3 to) { }
-	public static void DrawWireCube(Vector3 center, Vector3 size) { }
 }

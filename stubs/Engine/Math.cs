@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine math: Vector2, Vector3, Quaternion, Mathf, Random, Color, Bounds, Ray, Rect, LayerMask.
 using System;
-using System.Globalization;
 #pragma warning disable CS0660, CS0661 // == without Equals: value equality is the default
 namespace UnityEngine;
 
@@ -9,25 +8,11 @@ public struct Vector2
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 	public static Vector2 zero => new(0, 0);
-	public static Vector2 one => new(1, 1);
-	public static Vector2 up => new(0, 1);
 	public float sqrMagnitude => x * x + y * y;
 	public float magnitude => MathF.Sqrt(sqrMagnitude);
-	public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 	public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-	public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-	public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-	public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
-	public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-	public static Vector2 operator *(float d, Vector2 a) => a * d;
-	public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
-	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-	public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
 	public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
 }
 
 public struct Vector3
@@ -43,11 +28,9 @@ public struct Vector3
 	public static Vector3 forward => new(0, 0, 1);
 	public static Vector3 back => new(0, 0, -1);
 	public static Vector3 right => new(1, 0, 0);
-	public static Vector3 left => new(-1, 0, 0);
 	public float sqrMagnitude => x * x + y * y + z * z;
 	public float magnitude => MathF.Sqrt(sqrMagnitude);
 	public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
-	public void Normalize() => this = normalized;
 	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 	public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 	public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -64,7 +47,6 @@ public struct Vector3
 	public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
 	public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
 }
 
 public struct Quaternion
@@ -98,19 +80,6 @@ public struct Quaternion
 	}
 	public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n < 1e-12f ? identity : new(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
 	public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-	public Quaternion normalized { get { float m = MathF.Sqrt(Dot(this, this)); return m < 1e-12f ? identity : new(x / m, y / m, z / m, w / m); } }
-	public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-	{
-		t = Mathf.Clamp01(t); if (Dot(a, b) < 0) b = new(-b.x, -b.y, -b.z, -b.w);
-		return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
-	}
-	public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-	{
-		t = Mathf.Clamp01(t); float d = Dot(a, b); if (d < 0) { d = -d; b = new(-b.x, -b.y, -b.z, -b.w); }
-		if (d > 0.9995f) return Lerp(a, b, t);
-		float th = MathF.Acos(d), s = MathF.Sin(th), p = MathF.Sin((1 - t) * th) / s, q = MathF.Sin(t * th) / s;
-		return new(a.x * p + b.x * q, a.y * p + b.y * q, a.z * p + b.z * q, a.w * p + b.w * q);
-	}
 	public static Quaternion operator *(Quaternion a, Quaternion b) => new(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 		a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 	public static Vector3 operator *(Quaternion q, Vector3 v)
@@ -118,49 +87,31 @@ public struct Quaternion
 		float tx = 2 * (q.y * v.z - q.z * v.y), ty = 2 * (q.z * v.x - q.x * v.z), tz = 2 * (q.x * v.y - q.y * v.x);
 		return new(v.x + q.w * tx + q.y * tz - q.z * ty, v.y + q.w * ty + q.z * tx - q.x * tz, v.z + q.w * tz + q.x * ty - q.y * tx);
 	}
-	public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-	public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 }
 
 public static class Mathf
 {
-	public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI, Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity, Epsilon = float.Epsilon;
+	public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
 	public static float Sin(float f) => MathF.Sin(f);
 	public static float Cos(float f) => MathF.Cos(f);
 	public static float Tan(float f) => MathF.Tan(f);
 	public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 	public static float Sqrt(float f) => MathF.Sqrt(f);
-	public static float Pow(float f, float p) => MathF.Pow(f, p);
-	public static float Abs(float f) => MathF.Abs(f);
-	public static int Abs(int f) => Math.Abs(f);
-	public static float Min(float a, float b) => a < b ? a : b;
 	public static int Min(int a, int b) => a < b ? a : b;
-	public static float Min(params float[] v) => v.Length == 0 ? 0 : System.Linq.Enumerable.Min(v);
 	public static float Max(float a, float b) => a > b ? a : b;
 	public static int Max(int a, int b) => a > b ? a : b;
 	public static float Max(params float[] v) => v.Length == 0 ? 0 : System.Linq.Enumerable.Max(v);
-	public static float Round(float f) => MathF.Round(f);
-	public static int RoundToInt(float f) => (int)MathF.Round(f);
-	public static int FloorToInt(float f) => (int)MathF.Floor(f);
-	public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
 	public static float Sign(float f) => f >= 0 ? 1 : -1;
 	public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-	public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 	public static float Clamp01(float v) => Clamp(v, 0, 1);
 	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
-	public static float MoveTowards(float c, float t, float d) => MathF.Abs(t - c) <= d ? t : c + Sign(t - c) * d;
-	public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1e-37f);
 }
 
 public static class Random
 {
 	static System.Random r = new();
-	public static void InitState(int seed) => r = new(seed);
 	public static int Range(int min, int max) => min >= max ? min : r.Next(min, max);
-	public static float Range(float min, float max) => min + (float)r.NextDouble() * (max - min);
-	public static float value => (float)r.NextDouble();
-	public static Vector3 insideUnitSphere { get { Vector3 v; do v = new(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 }
 
 public struct Color
@@ -168,14 +119,7 @@ public struct Color
 	public float r, g, b, a;
 	public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 	public static Color white => new(1, 1, 1);
-	public static Color black => new(0, 0, 0);
 	public static Color red => new(1, 0, 0);
-	public static Color yellow => new(1, 0.92156863f, 0.015686275f);
-	public static Color clear => new(0, 0, 0, 0);
-	public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-	public static Color operator *(Color c, float f) => new(c.r * f, c.g * f, c.b * f, c.a * f);
-	public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-	public static bool operator !=(Color x, Color y) => !(x == y);
 }
 
 public struct Bounds
@@ -192,7 +136,6 @@ public struct Bounds
 		extents = (b - a) / 2; center = a + extents;
 	}
 	public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-	public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
 	public bool Intersects(Bounds o) { Vector3 a = min, b = max, c = o.min, d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
 }
 
@@ -200,25 +143,12 @@ public struct Ray
 {
 	public Vector3 origin, direction;
 	public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-	public Vector3 GetPoint(float distance) => origin + direction * distance;
-}
-
-public struct Rect
-{
-	public float x, y, width, height;
-	public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-	public Vector2 center => new(x + width / 2, y + height / 2);
-	public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
 }
 
 // Unity's built-in layer names and the project's layer 7, "Interactable".
 public struct LayerMask
 {
 	static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, "Interactable" };
-	public int value;
-	public static implicit operator int(LayerMask m) => m.value;
-	public static implicit operator LayerMask(int v) => new() { value = v };
-	public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
 	public static int NameToLayer(string name) => Array.IndexOf(names, name);
 	public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) if (NameToLayer(n) >= 0) m |= 1 << NameToLayer(n); return m; }
 }

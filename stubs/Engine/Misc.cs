@@ -4,23 +4,19 @@ using System;
 using System.Collections.Generic;
 namespace UnityEngine
 {
-	public sealed class SerializeField : Attribute { }
 	public sealed class HideInInspector : Attribute { }
 	public abstract class PropertyAttribute : Attribute { }
 	public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
 	public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
 	public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8) { } }
-	public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute(int minLines = 3, int maxLines = 3) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute { internal Type type; public RequireComponent(Type requiredComponent) => type = requiredComponent; }
-	public sealed class CreateAssetMenuAttribute : Attribute { public string menuName, fileName; public int order; }
-	public sealed class DisallowMultipleComponent : Attribute { }
-	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class CreateAssetMenuAttribute : Attribute { public string menuName; }
 }
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { }
 	public struct Scene { public string name { get; internal set; } }
 	/// <summary>Scenes are names: LoadScene makes the named scene the active one and raises sceneLoaded at once
 	/// (no object is unloaded: the host builds what a scene holds).</summary>
@@ -44,10 +40,7 @@ namespace UnityEngine.Animations
 		internal override void Attached() => all.Add(this);
 		readonly List<ConstraintSource> sources = new();
 		public bool constraintActive;
-		public int sourceCount => sources.Count;
 		public int AddSource(ConstraintSource source) { sources.Add(source); return sources.Count - 1; }
-		public ConstraintSource GetSource(int index) => sources[index];
-		public void RemoveSource(int index) => sources.RemoveAt(index);
 		internal static void Apply()
 		{
 			foreach (var c in all)

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Reflection;
 namespace UnityEngine;
 
-public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+public enum SendMessageOptions { RequireReceiver }
 
 public class Object
 {
@@ -15,7 +15,6 @@ public class Object
 	internal bool m_destroyed, m_dying;
 	string m_name = "";
 	public virtual string name { get => m_name; set => m_name = value; }
-	public int GetInstanceID() => m_id;
 	public override int GetHashCode() => m_id;
 	public override bool Equals(object o) => o is Object u ? this == u : o == null && m_destroyed;
 	public override string ToString() => $"{name} ({GetType().FullName})";
@@ -65,8 +64,6 @@ public sealed class GameObject : Object
 		foreach (var t in components) AddComponent(t);
 	}
 	public Transform transform => m_tr;
-	public GameObject gameObject => this;
-	public bool CompareTag(string t) => tag == t;
 	public bool activeSelf => m_active;
 	public bool activeInHierarchy { get { for (var t = m_tr; t != null; t = t.m_parent) if (!t.m_go.m_active) return false; return !m_destroyed; } }
 	public void SetActive(bool value)
@@ -80,18 +77,6 @@ public sealed class GameObject : Object
 	{
 		foreach (var c in m_comps.ToArray()) (c as MonoBehaviour)?.Refresh();
 		foreach (var ch in m_tr.m_children.ToArray()) if (ch.m_go.m_active) ch.m_go.RefreshTree();
-	}
-	/// <summary>An active object by name, or by a path from a root object ("a/b").</summary>
-	public static GameObject Find(string name)
-	{
-		var p = name.TrimStart('/').Split('/', 2);
-		foreach (var g in Loop.objects)
-			if (g.name == p[0] && g.activeInHierarchy && (p.Length == 1 || g.m_tr.m_parent == null))
-			{
-				var t = p.Length == 1 ? g.m_tr : g.m_tr.Find(p[1]);
-				if (t != null && t.m_go.activeInHierarchy) return t.m_go;
-			}
-		return null;
 	}
 
 	public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -129,10 +114,8 @@ public sealed class GameObject : Object
 	static T First<T>(List<T> l) => l.Count > 0 ? l[0] : default;
 	public T GetComponent<T>() { foreach (var c in m_comps) if (c is T t) return t; return default; }
 	public Component GetComponent(Type type) => m_comps.Find(type.IsInstanceOfType);
-	public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 	public T[] GetComponents<T>() { var r = new List<T>(); Gather(r, null, false, true, false); return r.ToArray(); }
 	public T GetComponentInChildren<T>(bool includeInactive = false) => First(Down<T>(null, includeInactive, true));
-	public Component GetComponentInChildren(Type type, bool includeInactive = false) => First(Down<Component>(type, includeInactive, true));
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Down<T>(null, includeInactive, false).ToArray();
 	public T GetComponentInParent<T>(bool includeInactive = false)
 	{
@@ -173,8 +156,6 @@ public class Component : Object
 	public GameObject gameObject => m_go;
 	public Transform transform => m_go?.m_tr;
 	public override string name { get => m_go?.name ?? base.name; set { if (m_go is null) base.name = value; else m_go.name = value; } }
-	public string tag { get => m_go.tag; set => m_go.tag = value; }
-	public bool CompareTag(string t) => m_go.tag == t;
 	internal virtual void Attached() { }
 	internal void DestroyComponent()
 	{
@@ -184,14 +165,10 @@ public class Component : Object
 		m_go.m_comps.Remove(this); m_destroyed = Loop.dirty = true;
 	}
 	public T GetComponent<T>() => m_go.GetComponent<T>();
-	public Component GetComponent(Type type) => m_go.GetComponent(type);
-	public bool TryGetComponent<T>(out T component) => m_go.TryGetComponent(out component);
 	public T[] GetComponents<T>() => m_go.GetComponents<T>();
 	public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
-	public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_go.GetComponentInChildren(type, includeInactive);
 	public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
 	public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
-	public void SendMessage(string methodName, object value = null, SendMessageOptions options = 0) => m_go.SendMessage(methodName, value, options);
 }
 
 public class Behaviour : Component
@@ -222,7 +199,6 @@ public class MonoBehaviour : Behaviour
 		else if (!want && m_live) { m_live = false; m_life.OnDisable?.Call(this); }
 		if (!act) StopAllCoroutines();
 	}
-	public static void print(object message) => Debug.Log(message);
 	/// <summary>A method with parameters can't be invoked: an error is logged and nothing runs (as Unity).</summary>
 	public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1);
 	public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -232,16 +208,13 @@ public class MonoBehaviour : Behaviour
 		else Loop.invokes.Add(new() { owner = this, name = methodName, m = m, due = Loop.now + time, rate = repeatRate });
 	}
 	public void CancelInvoke(string methodName = null) { foreach (var i in Loop.invokes) if (i.owner == (object)this && (methodName == null || i.name == methodName)) i.dead = true; }
-	public bool IsInvoking(string methodName = null) => Loop.invokes.Exists(i => !i.dead && i.owner == (object)this && (methodName == null || i.name == methodName));
 	public Coroutine StartCoroutine(IEnumerator routine)
 	{
 		if (!m_go.activeInHierarchy || m_dying) { Debug.LogError($"Coroutine couldn't be started because the the game object '{name}' is inactive!"); return null; }
-		var c = new Coroutine { owner = this, routine = routine };
+		var c = new Coroutine { owner = this };
 		c.stack.Push(routine); Loop.coroutines.Add(c); Loop.Resume(c);
 		return c;
 	}
-	public void StopCoroutine(Coroutine routine) { if (routine != null) routine.dead = true; }
-	public void StopCoroutine(IEnumerator routine) { foreach (var c in Loop.coroutines) if (c.owner == (object)this && c.routine == routine) c.dead = true; }
 	public void StopAllCoroutines() { foreach (var c in Loop.coroutines) if (c.owner == (object)this) c.dead = true; }
 }
 
@@ -258,7 +231,7 @@ public sealed class Coroutine : YieldInstruction
 {
 	internal Coroutine() { }
 	internal readonly Stack<IEnumerator> stack = new();
-	internal MonoBehaviour owner; internal IEnumerator routine; internal double until; internal int frame; internal Coroutine wait; internal bool dead;
+	internal MonoBehaviour owner; internal double until; internal int frame; internal Coroutine wait; internal bool dead;
 }
 
 // A message method: the first of that name from the most-derived type down (private too).

@@ -6,9 +6,9 @@ using System.Collections.Generic;
 using Q = UnityEngine.QueryTriggerInteraction;
 namespace UnityEngine;
 
-public enum ForceMode { Force, Impulse, VelocityChange, Acceleration = 5 }
+public enum ForceMode { Force, Impulse, Acceleration = 5 }
 public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-public enum CollisionFlags { None, Below = 4 }
+public enum CollisionFlags { Below = 4 }
 
 public abstract class Collider : Component
 {
@@ -29,11 +29,6 @@ public class BoxCollider : Collider
 {
 	public Vector3 center, size = Vector3.one;
 	public override Bounds bounds => Box(center, size / 2);
-}
-public class SphereCollider : Collider
-{
-	public Vector3 center; public float radius = 0.5f;
-	public override Bounds bounds => Box(center, Vector3.one * radius);
 }
 /// <summary>A box (radius, height, center) moved by Move(): horizontal movement is free; moving down it lands
 /// on box tops or y = 0 and climbs up to stepOffset.</summary>
@@ -60,38 +55,30 @@ public class Rigidbody : Component
 	public float mass = 1, drag, angularDrag = 0.05f;
 	public bool useGravity = true, isKinematic;
 	internal override void Attached() => Physics.bodies.Add(this);
-	public void MovePosition(Vector3 p) => transform.position = p;
 	Vector3 Dv(Vector3 f, ForceMode m) => m == ForceMode.Force ? f * Loop.Step / mass : m == ForceMode.Acceleration ? f * Loop.Step : m == ForceMode.Impulse ? f / mass : f;
 	public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!isKinematic) velocity += Dv(force, mode); }
 	public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += Dv(torque, mode); }
 }
-public class CharacterJoint : Component { public Rigidbody connectedBody; }
+public class CharacterJoint : Component { }
 
 public struct RaycastHit
 {
-	public Vector3 point, normal; public float distance; public Collider collider;
-	public Transform transform => collider?.transform;
-	public Rigidbody rigidbody => collider?.attachedRigidbody;
+	public Vector3 point; public float distance; public Collider collider;
 }
 public struct ContactPoint
 {
-	public Vector3 point, normal;
-	public ContactPoint(Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; }
+	public Vector3 point;
+	public ContactPoint(Vector3 point, Vector3 normal) { this.point = point; }
 }
 /// <summary>Built by the host: new Collision { collider = c, relativeVelocity = v, contacts = new[] { new ContactPoint(p, n) } }.</summary>
 public class Collision
 {
-	public Collider collider; public Vector3 relativeVelocity; public ContactPoint[] contacts = new ContactPoint[0];
-	public GameObject gameObject => collider?.gameObject;
-	public Transform transform => collider?.transform;
-	public Rigidbody rigidbody => collider?.attachedRigidbody;
-	public int contactCount => contacts.Length;
+	public Vector3 relativeVelocity; public ContactPoint[] contacts = new ContactPoint[0];
 	public ContactPoint GetContact(int index) => contacts[index];
 }
 
 public static class Physics
 {
-	public const int DefaultRaycastLayers = -5, AllLayers = -1;
 	public static Vector3 gravity = new(0, -9.81f, 0);
 	internal static readonly List<Collider> colliders = new();
 	internal static readonly List<Rigidbody> bodies = new();
@@ -180,17 +167,13 @@ public static class Physics
 			}
 			n = rot * n;
 			if (tn <= tf && tn >= 0 && tn <= max && (hit.collider == null || tn < hit.distance))
-				hit = new RaycastHit { point = o + d * tn - n * r, normal = n, distance = tn, collider = c };
+				hit = new RaycastHit { point = o + d * tn - n * r, distance = tn, collider = c };
 		}
 		return hit.collider != null;
 	}
 	const float Inf = float.PositiveInfinity;
 	public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Inf, int layerMask = -5, Q queryTriggerInteraction = 0)
 		=> Cast(origin, direction, 0, out _, maxDistance, layerMask, queryTriggerInteraction);
-	public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = -5, Q queryTriggerInteraction = 0)
-		=> Cast(origin, direction, 0, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-	public static bool Raycast(Ray ray, float maxDistance = Inf, int layerMask = -5, Q queryTriggerInteraction = 0)
-		=> Cast(ray.origin, ray.direction, 0, out _, maxDistance, layerMask, queryTriggerInteraction);
 	public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = -5, Q queryTriggerInteraction = 0)
 		=> Cast(ray.origin, ray.direction, 0, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 	public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Inf, int layerMask = -5, Q queryTriggerInteraction = 0)

@@ -10,8 +10,6 @@ namespace UnityEngine
 		[NonSerialized] bool own;
 		public bool enabled = true;
 		public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
-		public Bounds bounds => new(transform.position, transform.lossyScale);
-		public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set { mats = new[] { value }; own = false; } }
 		/// <summary>As Unity, the first use gives this renderer its own copies of its materials.</summary>
 		public Material[] materials
 		{
@@ -21,10 +19,8 @@ namespace UnityEngine
 		public Material material { get { if (mats.Length == 0) mats = new[] { new Material() }; return materials[0]; } set => materials = new[] { value }; }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
-	public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
-	public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
-	public class Mesh : Object { }
+	public class SkinnedMeshRenderer : Renderer { }
+	public class SpriteRenderer : Renderer { public Sprite sprite; }
 	public class Material : Object
 	{
 		public Color color = Color.white;
@@ -32,33 +28,24 @@ namespace UnityEngine
 		public Material() { }
 		public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
 	}
-	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
+	public enum RenderTextureFormat { ARGB32, Default = 7 }
 	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
 	public class RenderTexture : Texture
 	{
-		public int depth; public RenderTextureFormat format;
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format = RenderTextureFormat.Default) { this.width = width; this.height = height; }
 		public bool Create() => true;
-		public void Release() { }
 	}
-	public class Sprite : Object { public Texture2D texture; }
+	public class Sprite : Object { }
 
 	/// <summary>Keeps parameters; `triggers` lists every trigger set, in order, for hosts and tests.</summary>
 	public class Animator : Behaviour
 	{
 		[NonSerialized] public List<string> triggers = new();
 		readonly Dictionary<string, object> values = new();
-		public float speed = 1;
 		T Get<T>(string n) => values.TryGetValue(n, out var v) ? (T)v : default;
 		public void SetTrigger(string name) => triggers.Add(name);
-		public void ResetTrigger(string name) { }
 		public void SetFloat(string name, float value) => values[name] = value;
 		public float GetFloat(string name) => Get<float>(name);
-		public void SetBool(string name, bool value) => values[name] = value;
-		public bool GetBool(string name) => Get<bool>(name);
-		public void SetInteger(string name, int value) => values[name] = value;
-		public int GetInteger(string name) => Get<int>(name);
 	}
 
 	public struct Keyframe
@@ -72,7 +59,6 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
-		public int length => keys.Length;
 		public float Evaluate(float t)
 		{
 			var k = keys; int i = 0;
@@ -83,4 +69,4 @@ namespace UnityEngine
 		}
 	}
 }
-namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly } }
+namespace UnityEngine.Rendering { public enum ShadowCastingMode { On, ShadowsOnly } }

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 namespace UnityEngine;
 
-public enum Space { World, Self }
-
 public class Transform : Component, IEnumerable
 {
 	internal Transform m_parent;
@@ -13,7 +11,6 @@ public class Transform : Component, IEnumerable
 	internal Quaternion m_lr = Quaternion.identity;
 	internal Transform() { }
 	public Vector3 localPosition { get => m_lp; set => m_lp = value; }
-	public Quaternion localRotation { get => m_lr; set => m_lr = value; }
 	public Vector3 localScale { get => m_ls; set => m_ls = value; }
 	public Vector3 localEulerAngles { get => m_lr.eulerAngles; set => m_lr = Quaternion.Euler(value); }
 	public Vector3 position { get => m_parent == null ? m_lp : m_parent.TransformPoint(m_lp); set => m_lp = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
@@ -58,10 +55,6 @@ public class Transform : Component, IEnumerable
 		var v = Quaternion.Inverse(m_lr) * ((m_parent == null ? p : m_parent.InverseTransformPoint(p)) - m_lp);
 		return new(m_ls.x == 0 ? 0 : v.x / m_ls.x, m_ls.y == 0 ? 0 : v.y / m_ls.y, m_ls.z == 0 ? 0 : v.z / m_ls.z);
 	}
-	public Vector3 TransformDirection(Vector3 d) => rotation * d;
-	public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-	public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { var q = Quaternion.Euler(eulers); if (relativeTo == Space.Self) m_lr *= q; else rotation = q * rotation; }
-	public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
 	public void LookAt(Transform target) => LookAt(target, Vector3.up);
 	public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
 	public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
@@ -74,7 +67,5 @@ public sealed class RectTransform : Transform
 {
 	internal RectTransform() { }
 	public Vector2 sizeDelta = new(100, 100);
-	// No anchor layout: the anchored position is the local position.
-	public Vector2 anchoredPosition { get => localPosition; set => localPosition = new(value.x, value.y, localPosition.z); }
 	internal override void CopyFrom(Transform o) { base.CopyFrom(o); if (o is RectTransform r) sizeDelta = r.sizeDelta; }
 }
