@@ -93,7 +93,7 @@ public static class Loop
 			return;
 		}
 	}
-	/// <summary>Sets Application.isFocused and sends OnApplicationFocus to the live behaviours.</summary>
+	/// <summary>Sends OnApplicationFocus to the live behaviours.</summary>
 	public static void Focus(bool focus)
 	{
 		foreach (var mb in behaviours.ToArray()) if (mb.m_live) Msg.Find(mb.GetType(), "OnApplicationFocus")?.Call(mb, focus);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine math: Vector2, Vector3, Quaternion, Mathf, Random, Color, Bounds, Ray, Rect, LayerMask.
+// Stand-in for UnityEngine math: Vector2, Vector3, Quaternion, Mathf, Random, Color, Bounds, Ray, LayerMask.
 using System;
 #pragma warning disable CS0660, CS0661 // == without Equals: value equality is the default
 namespace UnityEngine;

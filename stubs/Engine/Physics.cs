@@ -70,7 +70,7 @@ public struct ContactPoint
 	public Vector3 point;
 	public ContactPoint(Vector3 point, Vector3 normal) { this.point = point; }
 }
-/// <summary>Built by the host: new Collision { collider = c, relativeVelocity = v, contacts = new[] { new ContactPoint(p, n) } }.</summary>
+/// <summary>Built by the host: new Collision { relativeVelocity = v, contacts = new[] { new ContactPoint(p, n) } }.</summary>
 public class Collision
 {
 	public Vector3 relativeVelocity; public ContactPoint[] contacts = new ContactPoint[0];

@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine's rendering and animation data holders (nothing is drawn): renderers, Material,
-// textures, Sprite, Mesh, Animator, AnimationCurve; and UnityEngine.Rendering.ShadowCastingMode.
+// textures, Sprite, Animator, AnimationCurve; and UnityEngine.Rendering.ShadowCastingMode.
 using System;
 using System.Collections.Generic;
 namespace UnityEngine
