@@ -37,9 +37,7 @@ public class CraftingItem : NetworkBehaviour, IInteractable, IHoldable
 
     public GameObject UnInteract(GameObject caller, GameObject[] parameters, int id = 0, Vector3 clickPoint = default)
     {
-        // Lying on a crafting station (the throw's ray meets it there): the station takes it off.
-        CraftingStation station = Array.Find(FindObjectsOfType<CraftingStation>(), s => s.Argument == gameObject);
-        return station ? station.UnInteract(caller, parameters, id, clickPoint) : null;
+        return null;
     }
 
     public void Hold(GameObject holder)

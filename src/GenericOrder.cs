@@ -26,6 +26,7 @@ public class GenericOrder : Order
     {
         GenericOrder newOrder = CreateInstance<GenericOrder>();
         CopyBaseVariables(newOrder);
+        newOrder.TargetRequirements = TargetRequirements;
         newOrder.TargetRequirementSize = TargetRequirementSize;
         newOrder.AutoRequirementSize = AutoRequirementSize;
         newOrder.requirements = newOrder.requirements.CopyGenericRequirements(requirements);

@@ -25,7 +25,8 @@ public class KillBox : MonoBehaviour
         }
     }
     void OnTriggerExit(Collider collider){
-        if(collider.GetComponentInParent<PlayerControl>() && !collider.isTrigger){
+        PlayerControl hitPlayer = collider.GetComponentInParent<PlayerControl>();
+        if(hitPlayer && hitPlayer.isLocalPlayer && !collider.isTrigger){
             playerRef = null;
             StopAllCoroutines();
         }

@@ -12,13 +12,13 @@ public class MaterialSoundProfile : SoundProfile
     public Event CraftEvent;
 
     /// <summary>
-    /// Keys must match the strings passed to PlaySoundEvent. Dictionary.Add throws on repeats, so
-    /// this runs once per instance.
+    /// Keys must match the strings passed to PlaySoundEvent. A repeated call sets the same keys
+    /// again.
     /// </summary>
     public override void ConstructDictionary()
     {
-        EventDict.Add("impact", ImpactEvent);
-        EventDict.Add("grab", GrabEvent);
-        EventDict.Add("craft", CraftEvent);
+        EventDict["impact"] = ImpactEvent;
+        EventDict["grab"] = GrabEvent;
+        EventDict["craft"] = CraftEvent;
     }
 }

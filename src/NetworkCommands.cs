@@ -61,7 +61,7 @@ public class NetworkCommands : NetworkBehaviour
     [ClientRpc]
     void RpcPing(Vector3 position, Vector3 offset, Color color, string text, float time)
     {
-        TargetIndicator tg = FindObjectOfType<UISpawner>().AddTargetIndicator(position, new Vector3(0, 0.5f, 0), new Color(1, 1, 1, 1), "!");
+        TargetIndicator tg = FindObjectOfType<UISpawner>().AddTargetIndicator(position, offset, color, text);
         if(time != 0)
         tg.Invoke("DestroySelf", time);
     }

@@ -48,7 +48,6 @@ public class OrderManager : NetworkBehaviour
         {
             if (pin.Subsribed) continue;
             pin.SubsribeToOrder(customer, data);
-            customer.OnOrderCompleted += pin.UnsubsribeToOrder;
             break;
         }
     }

@@ -33,6 +33,7 @@ public class OrderPin : MonoBehaviour
 
         customerRef = customer;
         customer.OnOrderTaken += TurnOnOrder;
+        customer.OnOrderCompleted += UnsubsribeToOrder;
     }
 
     public void TurnOnOrder(Customer customer, OrderData orderData)

@@ -325,7 +325,7 @@ public class PlayerControl : NetworkBehaviour
         }
     }
 
-    public Tuple<bool, RaycastHit> RayCastFromCamera(int layerMask = 7, float distance = 3.0f ,QueryTriggerInteraction interaction = QueryTriggerInteraction.Collide)
+    public Tuple<bool, RaycastHit> RayCastFromCamera(int layerMask = 1 << 7, float distance = 3.0f ,QueryTriggerInteraction interaction = QueryTriggerInteraction.Collide)
     {
         bool hitSomething = Physics.SphereCast(Camera.main.ScreenPointToRay(Input.mousePosition), 0.03f, out RaycastHit hit, distance, layerMask, interaction);
 
@@ -830,7 +830,7 @@ public class PlayerControl : NetworkBehaviour
 
     public override void OnStopClient()
     {
-
+        SceneManager.sceneLoaded -= OnSceneChanged;
         base.OnStopClient();
     }
 }

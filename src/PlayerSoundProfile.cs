@@ -15,7 +15,7 @@ public class PlayerSoundProfile : SoundProfile
     /// </summary>
     public override void ConstructDictionary()
     {
-        EventDict.Add("walk", WalkFootstepEvent);
-        EventDict.Add("run", RunFootstepEvent);
+        EventDict["walk"] = WalkFootstepEvent;
+        EventDict["run"] = RunFootstepEvent;
     }
 }

@@ -12,13 +12,13 @@ public class UISoundProfile : SoundProfile
     public Event NegativeUIEvent;
 
     /// <summary>
-    /// Keys must match the strings passed to PlaySoundEvent. Repeated calls throw on duplicate
-    /// keys.
+    /// Keys must match the strings passed to PlaySoundEvent. Repeated calls set the same keys
+    /// again.
     /// </summary>
     public override void ConstructDictionary()
     {
-        EventDict.Add("positive", PositiveUIEvent);
-        EventDict.Add("neutral", NeutralUIEvent);
-        EventDict.Add("negative", NegativeUIEvent);
+        EventDict["positive"] = PositiveUIEvent;
+        EventDict["neutral"] = NeutralUIEvent;
+        EventDict["negative"] = NegativeUIEvent;
     }
 }

@@ -64,6 +64,7 @@ public class Workstation : NetworkBehaviour, IInteractable
         caller.identity.GetComponent<PlayerControl>().PlayAnimation(stationIdentity);
     }
 
+    [TargetRpc]
     public void PlaceVFX(NetworkConnection caller, NetworkIdentity player, Vector3 targetPoint) {
         GameObject vfx = VFXManager.instance.SpawnVFX("Throw VFX", player.GetComponent<PlayerControl>().targetHoldTransform.position, 0, 0);
         vfx.transform.Find("Trail").LookAt(targetPoint);

@@ -27,7 +27,9 @@ public class EffectsTests
     public void Sounds()
     {
         var w = Workshop.Build();
-        var m = SoundProfileManager.instance;
+        // The scene loaded again: a new manager builds the same profile assets once more.
+        var m = Object.Instantiate(SoundProfileManager.instance.gameObject).GetComponent<SoundProfileManager>();
+        m.name = "SoundProfileManager";
         ItemComponent C(RefinedMaterialType t) { var c = new GameObject(t.ToString()).AddComponent<ItemComponent>(); c.materialType = t; return c; }
         var iron = C(RefinedMaterialType.Iron);
         m.PlaySoundEvent(iron, "impact"); m.PlaySoundEvent(iron, "grab"); m.PlaySoundEvent(C(RefinedMaterialType.Copper), "craft");
@@ -141,8 +143,10 @@ public class EffectsTests
         Assert.Equal(Camera.main.WorldToScreenPoint(sign.transform.position + Vector3.up), a.transform.position);
         Assert.Equal(Camera.main.WorldToScreenPoint(p), c.transform.position);
         a.DestroyIndicator(); b.DestroySelf(); ui.RemoveTargetIndicator(c);
-        NetworkCommands.instance.Ping(p, Vector3.zero, Color.red, "!", 1);
-        Assert.Equal("indicator: !\n", w.Run("wait 0.8"));
+        NetworkCommands.instance.Ping(p, Vector3.up, Color.red, "Here", 1);
+        Assert.Equal("indicator: Here\n", w.Run("wait 0.8"));
+        var g = Object.FindObjectOfType<TargetIndicator>();
+        Assert.Equal((Camera.main.WorldToScreenPoint(p + Vector3.up), Color.red), (g.transform.position, g.GetComponentInChildren<UnityEngine.UI.Image>().color));
         Loop.Run(0.3f);
         Assert.Empty(Object.FindObjectsOfType<TargetIndicator>());
         Ok();

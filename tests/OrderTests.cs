@@ -156,7 +156,7 @@ public class OrderTests
     {
         Workshop.Build();
         var o = Gen(2, Req(1, M.Copper, null, E.Ice));
-        (o.KeyOrder, o.GivenTime, o.customerName, o.allowedMaterials) = (true, 9, "Ulf", VM.Copper);
+        (o.KeyOrder, o.GivenTime, o.customerName, o.allowedMaterials, o.TargetRequirements) = (true, 9, "Ulf", VM.Copper, new(1, 1));
         Assert.Equal(new[] { C.Sword, C.Handle, C.Extension }, o.ConvertComponents(ValidComponents.Everything));
         Assert.Empty(o.ConvertMaterials(VM.Nothing));
         Assert.Equal(new[] { E.None, E.Ice }, o.ConvertEnchantments(VE.None | VE.Ice));
@@ -164,7 +164,7 @@ public class OrderTests
         Assert.Equal(new[] { E.Fire, E.Ice }, Enumerable.Range(0, 40).Select(_ => o.GetRandomEnum<E>(VE.Fire | VE.Ice)).Distinct().OrderBy(x => x));
         var c = o.CopyGenericOrder();
         var r = c.requirements.componentRequirements.Single();
-        Assert.Equal((true, 9f, "Ulf", VM.Copper, 2), (c.KeyOrder, c.GivenTime, c.customerName, c.allowedMaterials, c.requirements.size));
+        Assert.Equal((true, 9f, "Ulf", VM.Copper, 2, new Vector2(1, 1)), (c.KeyOrder, c.GivenTime, c.customerName, c.allowedMaterials, c.requirements.size, c.TargetRequirements));
         Assert.True(r != o.requirements.componentRequirements[0] && r.enchantmentType == E.Ice && !r.ComponentSpecific);
         var d = new OrderData(c, null, 2, "");
         Assert.Equal((OrderType.Generic, true, c), (d.orderType, d.keyOrder, d.genericOrder));

@@ -148,7 +148,7 @@ public class PlayerTests
         Ok();
     }
 
-    [Fact] // hit speed and place, then the kill box
+    [Fact] // hit speed and place, then the kill box; another player leaving it spares no one
     public void KnockOut()
     {
         var w = Workshop.Build(); var t = w.Player.transform;
@@ -163,6 +163,8 @@ public class PlayerTests
         t.position = new Vector3(0, 0, -8); w.Run("wait 0.5"); t.position = Vector3.zero; w.Run("wait 1");
         Assert.Equal(1, S.Faints.value);
         t.position = new Vector3(0, 0, -8);
+        var other = new GameObject("Remote", typeof(CharacterController), typeof(PlayerControl)).transform;
+        other.position = t.position; w.Run("wait 0.5"); other.position = Vector3.right * 5;
         Assert.Contains("fainted: You fell in the pit!", w.Run("wait 1"));
         Ok();
     }
