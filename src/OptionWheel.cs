@@ -18,47 +18,47 @@ public class OptionWheel : MonoBehaviour
 
     public CraftingStation workstation;
 
-    public void SpawnButtons(CraftingStation ws, GameObject argument, GameObject caller)
+    public void SpawnButtons(CraftingStation station, GameObject argument, GameObject caller)
     {
         CircleParts = new List<GameObject>();
-        for (int i = 0; i < ws.Options.Length; i++)
+        for (int i = 0; i < station.Options.Length; i++)
         {
-            float t2 = 2 * Mathf.PI / ws.Options.Length;
-            float rad = t2 * i;
-            GameObject cp = Instantiate(CirclePart, transform);
-            cp.transform.Find("BG").GetComponent<Image>().fillAmount = (1.0f / ws.Options.Length);
-            cp.transform.localEulerAngles = new Vector3(0, 0, (-rad + t2/2) * 180 / Mathf.PI);
-            CircleParts.Add(cp);
-            OptionChoice op = Instantiate(OptionPrefab, transform);
-            op.transform.localPosition = new Vector3(Mathf.Sin(rad), Mathf.Cos(rad)) * 100;
-            op.SetOption(ws.Options[i].image, ws.Options[i].Text, ws.Options[i].Color, ws.Options[i]);
-            op.MyOptionWheel = this;
-            Options.Add(op);
+            float sliceAngle = 2 * Mathf.PI / station.Options.Length;
+            float rad = sliceAngle * i;
+            GameObject circlePart = Instantiate(CirclePart, transform);
+            circlePart.transform.Find("BG").GetComponent<Image>().fillAmount = (1.0f / station.Options.Length);
+            circlePart.transform.localEulerAngles = new Vector3(0, 0, (-rad + sliceAngle/2) * 180 / Mathf.PI);
+            CircleParts.Add(circlePart);
+            OptionChoice option = Instantiate(OptionPrefab, transform);
+            option.transform.localPosition = new Vector3(Mathf.Sin(rad), Mathf.Cos(rad)) * 100;
+            option.SetOption(station.Options[i].image, station.Options[i].Text, station.Options[i].Color, station.Options[i]);
+            option.MyOptionWheel = this;
+            Options.Add(option);
         }
 
-        ws.Argument = argument;
+        station.Argument = argument;
         this.Argument = argument;
-        workstation = ws;
+        workstation = station;
         user = caller;
     }
 
     void Update()
     {
-        Transform t1 = workstation.transform.Find("Canvas").transform;
-        t1.LookAt(2 * t1.position - user.GetComponent<PlayerMovement>().Head.transform.position);
-        Vector2 point = Camera.main.WorldToScreenPoint(t1.position);
-        Vector2 cpos = Input.mousePosition;
-        float t2 = 2 * Mathf.PI / Options.Count;
-        float pad = t2 / 2;
-        float rad = 2 * Mathf.PI - (Mathf.Atan2(cpos.y - point.y, cpos.x - point.x) + Mathf.PI);
-        rad += -(Mathf.PI/ 2) + pad;
+        Transform canvas = workstation.transform.Find("Canvas");
+        canvas.LookAt(2 * canvas.position - user.GetComponent<PlayerMovement>().Head.transform.position);
+        Vector2 point = Camera.main.WorldToScreenPoint(canvas.position);
+        Vector2 cursorPosition = Input.mousePosition;
+        float sliceAngle = 2 * Mathf.PI / Options.Count;
+        float halfSlice = sliceAngle / 2;
+        float rad = 2 * Mathf.PI - (Mathf.Atan2(cursorPosition.y - point.y, cursorPosition.x - point.x) + Mathf.PI);
+        rad += -(Mathf.PI/ 2) + halfSlice;
         if (rad < 0) rad += 2 * Mathf.PI;
         if (rad >= 2 * Mathf.PI) rad -= 2 * Mathf.PI;
 
-        int selectedIndex = (int)(rad / t2);
+        int selectedIndex = (int)(rad / sliceAngle);
 
         // if mouse is in middle
-        if (Vector2.Distance(point, cpos) * Vector3.Distance(user.GetComponent<PlayerMovement>().Head.transform.position, t1.position) < 70)
+        if (Vector2.Distance(point, cursorPosition) * Vector3.Distance(user.GetComponent<PlayerMovement>().Head.transform.position, canvas.position) < 70)
         {
             selectedIndex = -1;
         }

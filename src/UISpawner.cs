@@ -28,64 +28,64 @@ public class UISpawner : MonoBehaviour
     void Update()
     {
         if(targetIndicators.Count > 0) {
-            foreach(TargetIndicator t in targetIndicators) {
-                t.UpdateIndicator();
+            foreach(TargetIndicator indicator in targetIndicators) {
+                indicator.UpdateIndicator();
             }
         }
     }
 
     // Function for spawning an option selection wheel
-    public GameObject SpawnOptionsWheel(CraftingStation ws, GameObject argument, GameObject caller)
+    public GameObject SpawnOptionsWheel(CraftingStation station, GameObject argument, GameObject caller)
     {
         // Instantiate the option wheel in the worktable's "Canvas" component
-        GameObject ow = Instantiate(WheelPrefab, ws.transform.Find("Canvas").transform);
-        OptionWheel wheel = ow.GetComponent<OptionWheel>();
+        GameObject wheelObject = Instantiate(WheelPrefab, station.transform.Find("Canvas"));
+        OptionWheel wheel = wheelObject.GetComponent<OptionWheel>();
 
         // Moves the work table's UI canvas to the point the player is looking at
-        ws.transform.Find("Canvas").transform.position = caller.GetComponent<PlayerControl>().hit.point;
+        station.transform.Find("Canvas").position = caller.GetComponent<PlayerControl>().hit.point;
 
         // Scales the option wheel
         RectTransform optionRectTransform = wheel.GetComponent<RectTransform>();
         optionRectTransform.localScale = optionRectTransform.localScale * 0.003f;
 
-        Transform canvasT = ws.transform.Find("Canvas").transform;
-        canvasT.LookAt(2 * canvasT.position - caller.GetComponent<PlayerMovement>().Head.transform.position);
-        wheel.SpawnButtons(ws, argument, caller);
+        Transform canvas = station.transform.Find("Canvas");
+        canvas.LookAt(2 * canvas.position - caller.GetComponent<PlayerMovement>().Head.transform.position);
+        wheel.SpawnButtons(station, argument, caller);
 
         // returns the instantiated prefabs (option wheel)
-        return ow;
+        return wheelObject;
     }
 
     public TargetIndicator AddTargetIndicator(GameObject target, Vector3 offset, Color color, Sprite sprite = null) {
-        TargetIndicator t = Instantiate(WarningIndicatorPrefab, GetComponent<Canvas>().transform).GetComponent<TargetIndicator>();
-        t.transform.localPosition += new Vector3(-5000, -5000);
-        t.InitializeIndicator(target, Camera.main, GetComponent<Canvas>(), offset, color, sprite);
+        TargetIndicator indicator = Instantiate(WarningIndicatorPrefab, GetComponent<Canvas>().transform).GetComponent<TargetIndicator>();
+        indicator.transform.localPosition += new Vector3(-5000, -5000);
+        indicator.InitializeIndicator(target, Camera.main, GetComponent<Canvas>(), offset, color, sprite);
 
-        targetIndicators.Add(t);
+        targetIndicators.Add(indicator);
 
-        return t;
+        return indicator;
     }
 
     public TargetIndicator AddTargetIndicator(GameObject target, Vector3 offset, Color color, string text)
     {
-        TargetIndicator t = Instantiate(WarningIndicatorPrefab, GetComponent<Canvas>().transform).GetComponent<TargetIndicator>();
-        t.transform.localPosition += new Vector3(-5000, -5000);
-        t.InitializeIndicator(target, Camera.main, GetComponent<Canvas>(), offset, color, text);
+        TargetIndicator indicator = Instantiate(WarningIndicatorPrefab, GetComponent<Canvas>().transform).GetComponent<TargetIndicator>();
+        indicator.transform.localPosition += new Vector3(-5000, -5000);
+        indicator.InitializeIndicator(target, Camera.main, GetComponent<Canvas>(), offset, color, text);
 
-        targetIndicators.Add(t);
+        targetIndicators.Add(indicator);
 
-        return t;
+        return indicator;
     }
 
     public TargetIndicator AddTargetIndicator(Vector3 position, Vector3 offset, Color color, string text)
     {
-        TargetIndicator t = Instantiate(WarningIndicatorPrefab, GetComponent<Canvas>().transform).GetComponent<TargetIndicator>();
-        t.transform.localPosition += new Vector3(-5000, -5000);
-        t.InitializeIndicator(position, Camera.main, GetComponent<Canvas>(), offset, color, text);
+        TargetIndicator indicator = Instantiate(WarningIndicatorPrefab, GetComponent<Canvas>().transform).GetComponent<TargetIndicator>();
+        indicator.transform.localPosition += new Vector3(-5000, -5000);
+        indicator.InitializeIndicator(position, Camera.main, GetComponent<Canvas>(), offset, color, text);
 
-        targetIndicators.Add(t);
+        targetIndicators.Add(indicator);
 
-        return t;
+        return indicator;
     }
 
     public void RemoveTargetIndicator(TargetIndicator indicator) {
