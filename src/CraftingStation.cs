@@ -72,12 +72,12 @@ public class CraftingStation : Workstation
 
         if (caller != null && parameters != null && parameters[0] != null && Argument == null)
         {
-            Vector3 p1 = spawnPosition.position + Vector3.up / 2;
+            Vector3 castOrigin = spawnPosition.position + Vector3.up / 2;
             float castRadius = 0.25f;
             Vector3 castDirection = Vector3.down;
             Vector3 castDistanceDirection = Vector3.up;
             RaycastHit hit;
-            if (Physics.SphereCast(p1, castRadius, castDirection, out hit, castDistanceDirection.magnitude / 2, ~0, QueryTriggerInteraction.Ignore))
+            if (Physics.SphereCast(castOrigin, castRadius, castDirection, out hit, castDistanceDirection.magnitude / 2, ~0, QueryTriggerInteraction.Ignore))
             {
                 if(!hit.collider.GetComponentInParent<CraftingStation>())
                 {
@@ -154,13 +154,13 @@ public class CraftingStation : Workstation
 
     public virtual bool VerifyRefinedMaterial(GameObject material)
     {
-        return material.GetComponent<RefinedMaterial>() ? true : false;
+        return material.GetComponent<RefinedMaterial>();
     }
 
-    public void MoveMaterial(PlayerControl identity, NetworkIdentity holdidentity)
+    public void MoveMaterial(PlayerControl holder, NetworkIdentity materialIdentity)
     {
-        holdidentity.GetComponent<CraftingItem>().OnDroppedServerCallback -= MoveMaterial;
-        RpcUpdateMaterial(holdidentity);
+        materialIdentity.GetComponent<CraftingItem>().OnDroppedServerCallback -= MoveMaterial;
+        RpcUpdateMaterial(materialIdentity);
     }
 
     [ClientRpc]
@@ -189,7 +189,7 @@ public class CraftingStation : Workstation
         }
     }
 
-    public void ClearArgument(PlayerControl identity, NetworkIdentity holdidentity)
+    public void ClearArgument(PlayerControl holder, NetworkIdentity materialIdentity)
     {
         Argument = null;
     }

@@ -23,7 +23,7 @@ public class EnchantingStation : CraftingStation
         }
 
 
-        return (material.GetComponent<Item>() && material.GetComponent<Item>().Components.Count <= 1) ? true : false;
+        return material.GetComponent<Item>() && material.GetComponent<Item>().Components.Count <= 1;
     }
 
     public void EnchantFire()

@@ -91,18 +91,18 @@ public class TanningRack : RefiningStation
         caller.identity.GetComponent<ItemGeneration>().SpawnLeatherMaterial(result.ToString(), LeatherMesh.transform.position);
     }
 
-    public void InitiateCrafting(RefinedMaterialType r) {
-        CmdInitiateCrafting(r);
+    public void InitiateCrafting(RefinedMaterialType refinedType) {
+        CmdInitiateCrafting(refinedType);
     }
 
     [Command]
-    void CmdInitiateCrafting(RefinedMaterialType r) {
-        RpcInitiateCrafting(r);
+    void CmdInitiateCrafting(RefinedMaterialType refinedType) {
+        RpcInitiateCrafting(refinedType);
     }
 
     [ClientRpc]
-    void RpcInitiateCrafting(RefinedMaterialType r) {
-        result = r;
+    void RpcInitiateCrafting(RefinedMaterialType refinedType) {
+        result = refinedType;
         LeatherMesh.SetActive(true);
         LeatherMesh.GetComponent<Renderer>().material = rawDeerSkin;
         StartCoroutine(CraftTimer());

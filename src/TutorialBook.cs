@@ -105,14 +105,14 @@ public class TutorialBook : CraftingItem
     public void SetCanvas(int enabled)
     {
         // 1 shows the canvas and hides the sprites. Any other value does the reverse.
-        bookCanvas.enabled = enabled == 1 ? true : false;
+        bookCanvas.enabled = enabled == 1;
         SetImages(enabled == 1 ? 0 : 1);
     }
 
     public void SetImages(int enabled)
     {
-        leftPicture.enabled = enabled == 1 ? true : false;
-        rightPicture.enabled = enabled == 1 ? true : false;
+        leftPicture.enabled = enabled == 1;
+        rightPicture.enabled = enabled == 1;
     }
 
     public void FlipPageRight()
