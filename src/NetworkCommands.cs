@@ -61,9 +61,9 @@ public class NetworkCommands : NetworkBehaviour
     [ClientRpc]
     void RpcPing(Vector3 position, Vector3 offset, Color color, string text, float time)
     {
-        TargetIndicator tg = FindObjectOfType<UISpawner>().AddTargetIndicator(position, offset, color, text);
+        TargetIndicator indicator = FindObjectOfType<UISpawner>().AddTargetIndicator(position, offset, color, text);
         if(time != 0)
-        tg.Invoke("DestroySelf", time);
+        indicator.Invoke("DestroySelf", time);
     }
 
     public void SpawnNetworkVFX(string name, Vector3 position, float delay = 0)
@@ -220,11 +220,11 @@ public class NetworkCommands : NetworkBehaviour
     #endregion
 
     [TargetRpc]
-    void RpcSyncGameToServer(NetworkConnection target, ItemData id)
+    void RpcSyncGameToServer(NetworkConnection target, ItemData itemData)
     {
-        for (int i = 0; i < id.itemIdentities.Length; i++)
+        for (int i = 0; i < itemData.itemIdentities.Length; i++)
         {
-            Debug.Log(id.itemIdentities[i].name + " : " + id.itemCodes[i]);
+            Debug.Log(itemData.itemIdentities[i].name + " : " + itemData.itemCodes[i]);
         }
     }
 }

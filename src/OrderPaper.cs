@@ -41,9 +41,7 @@ public class OrderPaper : CraftingItem
                 GetComponentInChildren<RawImage>().texture = renderTexture;
 
                 // Set the camera to look at the target
-                GameObject cam = Instantiate(cameraPrefab, transform);
-
-                itemCamera = cam.GetComponent<Camera>();
+                itemCamera = Instantiate(cameraPrefab, transform).GetComponent<Camera>();
                 itemCamera.targetTexture = renderTexture;
 
 
@@ -57,8 +55,8 @@ public class OrderPaper : CraftingItem
                 float zoomOutFactor = 1.0f; // Adjust this factor to control the zoom out distance
                 Vector3 boundsSize = item.bounds.size;
                 float maxDimension = Mathf.Max(boundsSize.x, boundsSize.y, boundsSize.z);
-                float objectDistance = 2f * Mathf.Tan(0.5f * Mathf.Deg2Rad * itemCamera.fieldOfView);
-                float zoomDistance = zoomOutFactor * maxDimension / objectDistance;
+                float heightAtUnitDistance = 2f * Mathf.Tan(0.5f * Mathf.Deg2Rad * itemCamera.fieldOfView);
+                float zoomDistance = zoomOutFactor * maxDimension / heightAtUnitDistance;
 
                 // Add some extra distance to account for the object's size
                 zoomDistance += 0.5f * maxDimension;
@@ -83,8 +81,8 @@ public class OrderPaper : CraftingItem
 
                 // Initialize the requirement size
                 GameObject reqText = Instantiate(TextElementPrefab, genericOrderContainer);
-                TextMeshProUGUI SizeText = reqText.GetComponent<TextMeshProUGUI>();
-                SizeText.text = "- At least " + orderRequest.requirements.size + " components";
+                TextMeshProUGUI sizeText = reqText.GetComponent<TextMeshProUGUI>();
+                sizeText.text = "- At least " + orderRequest.requirements.size + " components";
 
 
                 foreach (GenericRequirements.GenericRequirement requirement in orderRequest.requirements.componentRequirements)
@@ -101,7 +99,7 @@ public class OrderPaper : CraftingItem
                     }
                     if (requirement.EnchantmentSpecific)
                     {
-                        if((int)requirement.enchantmentType != 0)
+                        if(requirement.enchantmentType != EnchantmentType.None)
                         {
                             baseText += requirement.enchantmentType.ToString() + " ";
                         }
@@ -121,9 +119,9 @@ public class OrderPaper : CraftingItem
                 // We don't always get the accurate width and height of our text elements, so it's important to force update our canvases
                 Canvas.ForceUpdateCanvases();
 
-                foreach(Transform pair in genericOrderContainer)
+                foreach(Transform child in genericOrderContainer)
                 {
-                    TextMeshProUGUI text = pair.GetComponent<TextMeshProUGUI>();
+                    TextMeshProUGUI text = child.GetComponent<TextMeshProUGUI>();
                     float offset = .15f;
                     // Make it smaller/bigger dependent on the amount of lines
                     text.rectTransform.sizeDelta = new Vector2(text.rectTransform.sizeDelta.x, text.textBounds.size.y + offset);
@@ -145,7 +143,7 @@ public class OrderPaper : CraftingItem
     
     public string AddSpaces(string line)
     {
-        string newLine = line[0].ToString() ?? "";
+        string newLine = line[0].ToString();
         for (int i = 1; i < line.Length; i++)
         {
             if (char.IsUpper(line[i])) newLine += " ";

@@ -19,12 +19,11 @@ public class OrderStation : NetworkBehaviour
     {
         if (!isServer) return;
 
-        OrderManager[] orders = FindObjectsOfType<OrderManager>();
-        foreach(var order in orders)
+        foreach(OrderManager orderManager in FindObjectsOfType<OrderManager>())
         {
-            if (order.isServer)
+            if (orderManager.isServer)
             {
-                manager = order;
+                manager = orderManager;
                 return;
             }
         }

@@ -499,11 +499,11 @@ public class PlayerControl : NetworkBehaviour
     public Vector3 CalculateThrowDirection()
     {
         //Predicts where we should aim throw at
-        bool succesful = Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit prediction, 30, -1, QueryTriggerInteraction.Ignore);
+        bool successful = Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit prediction, 30, -1, QueryTriggerInteraction.Ignore);
 
         Vector3 direction = Camera.main.transform.forward;
 
-        if (succesful)
+        if (successful)
         {
             direction = (prediction.point - HoldObject.transform.position).normalized;
             direction = Vector3.Lerp(playerMovement._Camera.transform.forward, direction, Mathf.Clamp(prediction.distance * 4.0f, 4.0f, 30.0f) / 30.0f);
@@ -819,11 +819,11 @@ public class PlayerControl : NetworkBehaviour
     public void RemoveAllAuthority()
     {
         //Iterate over all network objects, and remove all authority for those objects that have authority
-        foreach (var o in GameObject.FindObjectsOfType<NetworkIdentity>())
+        foreach (NetworkIdentity identity in GameObject.FindObjectsOfType<NetworkIdentity>())
         {
-            if (o.hasAuthority && o != GetComponent<NetworkIdentity>())
+            if (identity.hasAuthority && identity != GetComponent<NetworkIdentity>())
             {
-                NetworkCommands.instance.RemoveAuthorityForLocalPlayer(o);
+                NetworkCommands.instance.RemoveAuthorityForLocalPlayer(identity);
             }
         }
     }

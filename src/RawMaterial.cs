@@ -8,8 +8,7 @@ public class RawMaterial : Material
 
     public void SetMaterialType(string name)
     {
-        RawMaterialType typeEnum = (RawMaterialType)Enum.Parse(typeof(RawMaterialType), name);
-        materialType = typeEnum;
+        materialType = (RawMaterialType)Enum.Parse(typeof(RawMaterialType), name);
     }
 
     public void InitializeRawMaterial()

@@ -12,8 +12,7 @@ public class RefinedMaterial : Material
 
     public void SetMaterialType(string name)
     {
-        RefinedMaterialType typeEnum = (RefinedMaterialType)Enum.Parse(typeof(RefinedMaterialType), name);
-        materialType = typeEnum;
+        materialType = (RefinedMaterialType)Enum.Parse(typeof(RefinedMaterialType), name);
     }
 
     public void InitializeRefinedMaterial()
