@@ -314,7 +314,7 @@ public class TriggeredAction
 
     public string Text;
 
-    public Color Color = new Color(1,1,1,1);
+    public Color Color = Color.white;
 
     public EventTrigger.TriggerEvent TriggeredFunctions;
 }

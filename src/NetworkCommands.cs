@@ -68,7 +68,7 @@ public class NetworkCommands : NetworkBehaviour
 
     public void SpawnNetworkVFX(string name, Vector3 position, float delay = 0)
     {
-        CmdSpawnNetworkVFX(name, position, Quaternion.identity, new Vector3(1, 1, 1), null, delay);
+        CmdSpawnNetworkVFX(name, position, Quaternion.identity, Vector3.one, null, delay);
     }
 
     public void SpawnNetworkVFX(string name, Vector3 position, Quaternion rotation, Vector3 scale, Transform parent = null, float delay = 0)

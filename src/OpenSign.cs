@@ -38,7 +38,7 @@ public class OpenSign : NetworkBehaviour, IInteractable
 
     public void SpawnIndicator()
     {
-        indicator = GameObject.FindObjectOfType<UISpawner>().AddTargetIndicator(gameObject, new Vector3(0, .5f, 0), new Color(1, 1, 1, 1), "Open the shop when you're ready!");
+        indicator = GameObject.FindObjectOfType<UISpawner>().AddTargetIndicator(gameObject, new Vector3(0, .5f, 0), Color.white, "Open the shop when you're ready!");
         Invoke("HideIndicator", 15);
     }
 

@@ -73,7 +73,7 @@ public class OptionWheel : MonoBehaviour
             if(i == selectedIndex)
             {
                 SelectedOption = Options[i];
-                Options[i].BG.color = new Color(1, 1, 1, 1);
+                Options[i].BG.color = Color.white;
                 Options[i].transform.localScale = Vector3.Lerp(Options[i].transform.localScale, new Vector3(1.25f, 1.25f, 1.25f), 0.1f);
                 CircleParts[i].transform.Find("BG").GetComponent<Image>().color = new Color(0, 0, 0, 0.8f);
                 CircleParts[i].transform.Find("BG").localScale = Vector3.Lerp(CircleParts[i].transform.Find("BG").localScale, new Vector3(1.5f, 1.5f, 1.5f), 0.1f);
@@ -81,9 +81,9 @@ public class OptionWheel : MonoBehaviour
             else
             {
                 Options[i].BG.color = new Color(1, 1, 1, 0.3f);
-                Options[i].transform.localScale = Vector3.Lerp(Options[i].transform.localScale, new Vector3(1, 1, 1), 0.1f);
+                Options[i].transform.localScale = Vector3.Lerp(Options[i].transform.localScale, Vector3.one, 0.1f);
                 CircleParts[i].transform.Find("BG").GetComponent<Image>().color = new Color(0, 0, 0, 0.6f);
-                CircleParts[i].transform.Find("BG").localScale = Vector3.Lerp(CircleParts[i].transform.Find("BG").localScale, new Vector3(1, 1, 1), 0.1f);
+                CircleParts[i].transform.Find("BG").localScale = Vector3.Lerp(CircleParts[i].transform.Find("BG").localScale, Vector3.one, 0.1f);
             }
         }
 

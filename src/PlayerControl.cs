@@ -21,7 +21,7 @@ public class PlayerControl : NetworkBehaviour
     public bool cursorLocked = true;
     public bool cursorInputForLook = true;
 
-    private Vector3 originHoldPosition = new Vector3();
+    private Vector3 originHoldPosition = Vector3.zero;
 
     public GameObject HoldObject;
 
@@ -432,7 +432,7 @@ public class PlayerControl : NetworkBehaviour
 
             if (successful)
             {
-                NetworkCommands.instance.Ping(hit.point, new Vector3(0, 0.25f, 0), new Color(1f, 1f, 1f, 1f), "!");
+                NetworkCommands.instance.Ping(hit.point, new Vector3(0, 0.25f, 0), Color.white, "!");
             }
         }
     }
@@ -752,7 +752,7 @@ public class PlayerControl : NetworkBehaviour
 
     public void Revive()
     {
-        transform.position = knockedout ? ragDoll.transform.position +  new Vector3(0,-1,0) : GameManager.instance.SpawnLocations[GetComponent<RoomPlayer>().playerIndex].position;
+        transform.position = knockedout ? ragDoll.transform.position + Vector3.down : GameManager.instance.SpawnLocations[GetComponent<RoomPlayer>().playerIndex].position;
 
         CmdRevive();
     }
