@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static UnityEngine.Object;
 
-// Issue 5: the stations, driven in the example's scene as a player would.
+// The stations, driven in the example's scene as a player would.
 public class StationTests
 {
     Workshop w = Workshop.Build();
